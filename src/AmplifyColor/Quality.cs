@@ -1,0 +1,8 @@
+namespace AmplifyColor
+{
+	public enum Quality
+	{
+		Mobile = 0,
+		Standard = 1
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BoulderSpawnerGroup : MonoBehaviour {
+    public Transform pivot;
+    public Transform spwanStart;
+    public Transform spawnEnd;
+}

@@ -1,0 +1,10 @@
+public enum ColorValues
+{
+	R,
+	G,
+	B,
+	A,
+	Hue,
+	Saturation,
+	Value
+}

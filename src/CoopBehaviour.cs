@@ -1,0 +1,20 @@
+public enum CoopBehaviour
+{
+	Delete,
+	AssignLeftPlayer1,
+	AssignRightPlayer1,
+	AssignLeftPlayer2,
+	AssignRightPlayer2,
+	AssignLeftPlayer3,
+	AssignRightPlayer3,
+	AssignLeftPlayer4,
+	AssignRightPlayer4,
+	DuplicateLeftPlayer1,
+	DuplicateRightPlayer1,
+	DuplicateLeftPlayer2,
+	DuplicateRightPlayer2,
+	DuplicateLeftPlayer3,
+	DuplicateRightPlayer3,
+	DuplicateLeftPlayer4,
+	DuplicateRightPlayer4
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FullScreenMenu : Menu {
+
+    public FullScreenMenus implicitBackMenu;
+
+    public virtual FullScreenMenus GetImplicitBackMenu()
+    {
+        return implicitBackMenu;
+    }
+}

@@ -1,0 +1,9 @@
+public enum GameCameraMode
+{
+	None,
+	InRoundMain,
+	InRoundNearTarget,
+	EndRound,
+	EndGame,
+	InRoundEnter
+}

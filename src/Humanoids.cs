@@ -1,0 +1,7 @@
+public enum Humanoids
+{
+	BigMan,
+	LittleMan,
+	LittleLady,
+	BigLady
+}

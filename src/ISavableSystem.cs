@@ -1,0 +1,5 @@
+public interface ISavableSystem
+{
+	SaveDict GetSaveDictSystem();
+	void LoadSaveDictSystem(SaveDict saveDict);
+}

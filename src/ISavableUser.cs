@@ -1,0 +1,5 @@
+public interface ISavableUser
+{
+	SaveDict GetSaveDictUser();
+	void LoadSaveDictUser( SaveDict saveDict );
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Different pop-up UI screens that can be loaded
+/// </summary>
+public enum PopUpMenus
+{
+	confirmation,
+	confirmLevelSelect,
+	addPlayer,
+	textEntry,
+	genericTextEntry,
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using InControl;
+
+public class PostScript : MonoBehaviour {
+
+	public Transform target;
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+
+
+
+}

@@ -1,0 +1,6 @@
+public enum PusherKillMode
+{
+	none, 
+	sitOnGround,
+	floaty
+}
