@@ -635,7 +635,7 @@ public class GameController : Singleton<GameController>
                     dummyCamerasForThisTeam[2].camera.rect = teamCameraRect;
 
                     teamCameraRect = dummyCamerasForThisTeam[3].camera.rect;
-                    teamCameraRect.x = cameraSpaceRect.x + 0.5f * cameraSpaceRect.height;
+                    teamCameraRect.x = cameraSpaceRect.x + 0.5f * cameraSpaceRect.width;
                     teamCameraRect.y = cameraSpaceRect.y;
                     teamCameraRect.width = 0.5f * cameraSpaceRect.width;
                     teamCameraRect.height = 0.5f * cameraSpaceRect.height;

@@ -127,7 +127,7 @@ public class MenuSystem : Singleton<MenuSystem>
 			
 			if(currentInput != null)
 			{
-				if(currentInput.GetType().IsAssignableFrom(typeof(KeyboardDeviceInput)))
+				if(currentInput.GetType().IsAssignableTo(typeof(KeyboardDeviceInput)))
 				{
 					KeyboardDeviceInput keyboard = currentInput as KeyboardDeviceInput;
 					if(keyboard.HasInputThisFrame)

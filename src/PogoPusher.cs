@@ -23,8 +23,9 @@ public class PogoPusher : HumanoidPusher {
         base.Start();
     }
 
-    private void Update()
+    protected override void Update()
     {
+        base.Update();
         if (touchedTerrainCounts > 0 || Mathf.Abs(Mathf.Sin(sineTimer)) > 0.15f)
         {
             sineTimer += 2 * Mathf.PI * cyclesPerSecond * Time.deltaTime;

@@ -153,7 +153,7 @@ public class RoundInstance : MonoBehaviour {
     		}
 
     		foreach(CoopBehaviour behavior in behaviorList){
-    			if (behavior == CoopBehaviour.Remove) {
+    			if (behavior == CoopBehaviour.Delete) {
     				GameObject.Destroy(pusher.gameObject);
     			}
 

@@ -87,18 +87,20 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            AddComponent(typeof(RectTransform));
+            this.components.Add(new Transform { owner = this });
             SetScene(SceneManager.loadingScene ?? SceneManager.activeScene);
             Host.liveObjects.Add(this);
             foreach (Type t in components)
                 AddComponent(t);
         }
 
-        internal GameObject(string name, bool asset)
+        internal GameObject(string name, bool asset, Type transformType)
         {
             this.name = name;
             isAsset = asset;
-            AddComponent(typeof(RectTransform));
+            Transform t = (Transform)Activator.CreateInstance(transformType);
+            t.owner = this;
+            components.Add(t);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -126,6 +128,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type))
+                return type.IsInstanceOfType(transform) ? transform : transform.BecomeRectTransform();
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
@@ -389,6 +393,23 @@ namespace UnityEngine
                 Host.ActiveChanged(gameObject, was);
         }
 
+        // Unity swaps a GameObject's Transform for a RectTransform when a UI component asks for one.
+        internal RectTransform BecomeRectTransform()
+        {
+            RectTransform r = new RectTransform { owner = owner, parentValue = parentValue };
+            r.localPositionValue = localPositionValue;
+            r.localRotationValue = localRotationValue;
+            r.localScaleValue = localScaleValue;
+            r.children.AddRange(children);
+            foreach (Transform child in children)
+                child.parentValue = r;
+            if (parentValue != null)
+                parentValue.children[parentValue.children.IndexOf(this)] = r;
+            owner.components[0] = r;
+            destroyed = true;
+            return r;
+        }
+
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
         public Transform Find(string path)
@@ -495,7 +516,6 @@ namespace UnityEngine
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
     }
 
-    // Every GameObject of the stand-in carries a RectTransform, so that UI code that asks for one always finds it.
     public sealed class RectTransform : Transform
     {
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);

@@ -10,11 +10,14 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    [Serializable]
     public abstract class UnityEventBase
     {
         private const BindingFlags AnyMethod = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
         // One call as the inspector stores it: target, method name, and the fixed argument (null: none).
+        // Serializable, so that Instantiate copies it with the target pointing into the copy.
+        [Serializable]
         private class PersistentCall
         {
             public object target;
@@ -167,59 +170,73 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        private List<UnityAction> calls = new List<UnityAction>();
+        // Runtime listeners: not copied by Instantiate, as in Unity.
+        [NonSerialized] private List<UnityAction> calls;
+
+        private List<UnityAction> Calls
+        {
+            get { return calls ?? (calls = new List<UnityAction>()); }
+        }
 
         public void AddListener(UnityAction call)
         {
-            calls.Add(call);
+            Calls.Add(call);
         }
 
         public void RemoveListener(UnityAction call)
         {
-            calls.RemoveAll(c => c == call);
+            Calls.RemoveAll(c => c == call);
         }
 
         protected override void ClearRuntimeListeners()
         {
-            calls.Clear();
+            Calls.Clear();
         }
 
         // As Unity: the persistent calls first, then the runtime ones.
         public void Invoke()
         {
             InvokePersistent(new object[0]);
-            foreach (UnityAction call in calls.ToArray())
+            foreach (UnityAction call in Calls.ToArray())
             {
                 call();
             }
         }
     }
 
+    [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        private List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        // Runtime listeners: not copied by Instantiate, as in Unity.
+        [NonSerialized] private List<UnityAction<T0>> calls;
+
+        private List<UnityAction<T0>> Calls
+        {
+            get { return calls ?? (calls = new List<UnityAction<T0>>()); }
+        }
 
         public void AddListener(UnityAction<T0> call)
         {
-            calls.Add(call);
+            Calls.Add(call);
         }
 
         public void RemoveListener(UnityAction<T0> call)
         {
-            calls.RemoveAll(c => c == call);
+            Calls.RemoveAll(c => c == call);
         }
 
         protected override void ClearRuntimeListeners()
         {
-            calls.Clear();
+            Calls.Clear();
         }
 
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
-            foreach (UnityAction<T0> call in calls.ToArray())
+            foreach (UnityAction<T0> call in Calls.ToArray())
             {
                 call(arg0);
             }

@@ -96,6 +96,14 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
+            Screen.Reset();
+            QualitySettings.Reset();
+            PlayerPrefs.Reset();
+            Cursor.Reset();
+            Physics.Reset();
+            AudioListener.Reset();
+            Steamworks.SteamAPI.Reset();
+            InControl.InputManager.Reset();
         }
 
         static List<Component> Behaviours()
@@ -319,7 +327,7 @@ namespace UnityEngine
             List<GameObject> sources = source.Descendants(true).ToList();
             foreach (GameObject g in sources)
             {
-                GameObject copy = new GameObject(g.name, true) { tag = g.tag, layer = g.layer, activeSelfValue = g.activeSelfValue };
+                GameObject copy = new GameObject(g.name, true, g.transform.GetType()) { tag = g.tag, layer = g.layer, activeSelfValue = g.activeSelfValue };
                 map[g] = copy;
                 map[g.transform] = copy.transform;
                 foreach (Component c in g.components.Skip(1))
@@ -373,7 +381,7 @@ namespace UnityEngine
                 bool engineType = allFields || t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (bookkeeping.Contains(f.Name) || f.IsNotSerialized)
+                    if (bookkeeping.Contains(f.Name) || f.IsDefined(typeof(NonSerializedAttribute)))
                         continue;
                     if (!engineType && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType)))
                         continue;

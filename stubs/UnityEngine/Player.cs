@@ -166,7 +166,7 @@ namespace UnityEngine
                 if (dataPath == null)
                 {
                     dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")
-                        ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityGame");
+                        ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MonumentalFailure");
                 }
                 Directory.CreateDirectory(dataPath);
                 return dataPath;

@@ -435,6 +435,8 @@ namespace UnityEngine
             get { return new MainModule(this); }
         }
 
+        public float emissionRate { get; set; } = 10f;
+
         // Playing from Play until Stop, or until the duration has passed when not looping.
         public bool isPlaying
         {

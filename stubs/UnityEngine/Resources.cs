@@ -1,6 +1,6 @@
 // Stand-in for Unity's Resources and its prefabs: a view is a JSON file under Resources/ (the game's src/Resources, copied beside the
 // program) that describes a GameObject tree, its components and their fields; missing art (Sprite, Texture, AudioClip...) comes back
-// as a blank placeholder, a missing menu as null.
+// as a blank placeholder (a clip of a second's silence), a missing menu as null. A view's objects carry RectTransforms.
 //
 // The views' format:
 //   { "name": "...", "active": true, "tag": "...", "position": [x, y, z],
@@ -49,7 +49,8 @@ namespace UnityEngine
             if (asset != null || path.StartsWith("Menus/"))
                 return null;
             Type blank = art.FirstOrDefault(t => type.IsAssignableFrom(t) && type != typeof(Object)) ?? typeof(GameObject);
-            Object placeholder = blank == typeof(GameObject) ? new GameObject(Path.GetFileName(path), true) : (Object)Activator.CreateInstance(blank, true);
+            Object placeholder = blank == typeof(GameObject) ? new GameObject(Path.GetFileName(path), true, typeof(Transform))
+                : blank == typeof(AudioClip) ? AudioClip.Create(path, 44100, 1, 44100, false) : (Object)Activator.CreateInstance(blank, true);
             placeholder.name = Path.GetFileName(path);
             return type.IsInstanceOfType(placeholder) ? placeholder : null;
         }
@@ -64,8 +65,10 @@ namespace UnityEngine
         {
             if (!types.TryGetValue(name, out Type found))
             {
-                found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                    .FirstOrDefault(t => t.FullName == name || t.Name == name);
+                string engine = typeof(Object).Assembly.GetName().Name;
+                found = AppDomain.CurrentDomain.GetAssemblies()
+                    .Where(a => a.GetName().Name == engine || a.GetReferencedAssemblies().Any(r => r.Name == engine))
+                    .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.FullName == name || t.Name == name);
                 types[name] = found ?? throw new ArgumentException("No type named " + name);
             }
             return found;
@@ -91,7 +94,7 @@ namespace UnityEngine
 
             GameObject Build(JsonElement node, Transform parent)
             {
-                GameObject go = new GameObject(node.TryGetProperty("name", out JsonElement n) ? n.GetString() : Path.GetFileName(path), true);
+                GameObject go = new GameObject(node.TryGetProperty("name", out JsonElement n) ? n.GetString() : Path.GetFileName(path), true, typeof(RectTransform));
                 if (node.TryGetProperty("active", out JsonElement active))
                     go.activeSelfValue = active.GetBoolean();
                 if (node.TryGetProperty("tag", out JsonElement tag))
@@ -177,7 +180,7 @@ namespace UnityEngine
                 if (text.StartsWith("res:"))
                 {
                     string[] parts = text.Substring(4).Split(':');
-                    Object asset = Load(parts[0]);
+                    Object asset = Load(parts[0], typeof(Object).IsAssignableFrom(wanted) && !typeof(Component).IsAssignableFrom(wanted) ? wanted : typeof(Object));
                     return parts.Length > 1 ? (asset as GameObject)?.GetComponent(FindType(parts[1])) : Pick(asset as GameObject, wanted) ?? asset;
                 }
                 string[] bits = text.Substring(1).Split(':');

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BayonPushed : Pushed
+{
+    public Transform pushedTargetComparer;
+}

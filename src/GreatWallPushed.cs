@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GreatWallPushed : Pushed
+{
+    public Transform pushedTargetComparer;
+}
