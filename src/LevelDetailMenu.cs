@@ -17,6 +17,7 @@ public class LevelDetailMenu : FullScreenMenu
     public void Initialize(LevelNames level)
     {
         this.level = level;
+        Debug.Log("Level detail " + level);
 
         LevelInfo info = Singleton<LevelModel>.instance.allLevelInfo[level];
         levelNameText.text = info.writtenLevelName;

@@ -13,6 +13,7 @@ public class SteamModel : Singleton<SteamModel> {
 
 	private Dictionary<string, SteamLeaderboard_t> leaderboards = new Dictionary<string, SteamLeaderboard_t>();
 	private Dictionary<string, SteamLeaderboardEntries_t> leaderboardScores = new Dictionary<string, SteamLeaderboardEntries_t>();
+	private Dictionary<string, int> pendingScores = new Dictionary<string, int>();
 
 	private CallResult<LeaderboardFindResult_t> LeaderboardFindResult;
 	private CallResult<LeaderboardScoresDownloaded_t> LeaderboardScoresDownloaded;
@@ -92,6 +93,10 @@ public class SteamModel : Singleton<SteamModel> {
 		if (pCallback.m_bLeaderboardFound != 0) {
 			string raw_name = SteamUserStats.GetLeaderboardName(pCallback.m_hSteamLeaderboard);
 			leaderboards[raw_name] = pCallback.m_hSteamLeaderboard;
+			if (pendingScores.ContainsKey(raw_name)) {
+				LeaderboardScoreUploaded.Set(SteamUserStats.UploadLeaderboardScore(pCallback.m_hSteamLeaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, pendingScores[raw_name], null, 0));
+				pendingScores.Remove(raw_name);
+			}
 			var t = SteamUserStats.DownloadLeaderboardEntries(leaderboards[raw_name], ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends, 1, 5);
 			LeaderboardScoresDownloaded.Set(t);
 			Debug.Log("DownloadLeaderboardEntries(" + leaderboards[raw_name] + ", ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 5) - " + t);
@@ -120,6 +125,9 @@ public class SteamModel : Singleton<SteamModel> {
             var t = SteamUserStats.UploadLeaderboardScore(leaderboards[leaderboardName], ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, sentScore, null, 0);
             LeaderboardScoreUploaded.Set(t);
             print("UploadLeaderboardScore(" + leaderboards[leaderboardName] + ", ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate, " + sentScore + ", null, 0) - " + t);
+        } else {
+            pendingScores[leaderboardName] = sentScore;
+            FetchLeaderboard(whichLevel, cooperative);
         }
     }
 

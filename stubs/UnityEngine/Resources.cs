@@ -10,6 +10,9 @@
 // Rect), object (a [Serializable] class) or a reference: "@" is the root, "@a/b" the object at that path, "@a/b:Type" a component
 // of it, "res:Path" (or "res:Path:Type") another view or asset. An event field (a button's onClick, a slider's onValueChanged) takes
 // a list of "@a/b:Type.Method" or { "call": "@a/b:Type.Method", "arg": value }. "$type": "RectTransform" sets the object's own one.
+// A node with "view": "res:Path" is a copy of that view (a nested prefab): its "@" paths stay its own, and the node's name, active,
+// position, children and components (fields set on the copy's component of that type, or a component added) override it.
+// A folder's _default.json stands for each prefab of that folder that has no view of its own (e.g. Hat/: every hat carries a Hat).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +41,8 @@ namespace UnityEngine
             if (!cache.TryGetValue(path, out Object asset))
             {
                 string file = Path.Combine(root, path + ".json");
+                if (!File.Exists(file))
+                    file = Path.Combine(root, Path.GetDirectoryName(path), "_default.json");
                 if (File.Exists(file))
                     asset = View.Read(path, File.ReadAllText(file));
                 cache[path] = asset;
@@ -77,7 +82,10 @@ namespace UnityEngine
         sealed class View
         {
             GameObject rootObject;
+            Transform scope;
             readonly List<KeyValuePair<Component, JsonElement>> fields = new List<KeyValuePair<Component, JsonElement>>();
+            readonly List<Transform> scopes = new List<Transform>();
+            readonly List<JsonDocument> nested = new List<JsonDocument>();
             string path;
 
             internal static GameObject Read(string path, string json)
@@ -85,16 +93,34 @@ namespace UnityEngine
                 View view = new View { path = path };
                 using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
                 {
-                    view.rootObject = view.Build(doc.RootElement, null);
-                    foreach (var pair in view.fields)
-                        view.SetFields(pair.Key, pair.Value);
+                    view.rootObject = view.Build(doc.RootElement, null, null);
+                    for (int i = 0; i < view.fields.Count; i++)
+                    {
+                        view.scope = view.scopes[i];
+                        view.SetFields(view.fields[i].Key, view.fields[i].Value);
+                    }
+                    view.nested.ForEach(d => d.Dispose());
                 }
                 return view.rootObject;
             }
 
-            GameObject Build(JsonElement node, Transform parent)
+            GameObject Build(JsonElement node, Transform parent, Transform within)
             {
-                GameObject go = new GameObject(node.TryGetProperty("name", out JsonElement n) ? n.GetString() : Path.GetFileName(path), true, typeof(RectTransform));
+                GameObject go;
+                bool copy = node.TryGetProperty("view", out JsonElement view);
+                if (copy)
+                {
+                    JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(root, view.GetString().Substring(4) + ".json")),
+                        new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+                    nested.Add(doc);
+                    go = Build(doc.RootElement, parent, null);
+                    if (node.TryGetProperty("name", out JsonElement rename))
+                        go.name = rename.GetString();
+                    parent = null;
+                }
+                else
+                    go = new GameObject(node.TryGetProperty("name", out JsonElement n) ? n.GetString() : Path.GetFileName(path), true, typeof(RectTransform));
+                within = within ?? go.transform;
                 if (node.TryGetProperty("active", out JsonElement active))
                     go.activeSelfValue = active.GetBoolean();
                 if (node.TryGetProperty("tag", out JsonElement tag))
@@ -111,13 +137,14 @@ namespace UnityEngine
                     foreach (JsonElement c in components.EnumerateArray())
                     {
                         Type type = FindType(c.GetProperty("$type").GetString());
-                        Component component = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+                        Component component = typeof(Transform).IsAssignableFrom(type) ? go.transform : (copy ? go.GetComponent(type) : null) ?? go.AddComponent(type);
                         fields.Add(new KeyValuePair<Component, JsonElement>(component, c));
+                        scopes.Add(within);
                     }
                 }
                 if (node.TryGetProperty("children", out JsonElement children))
                     foreach (JsonElement child in children.EnumerateArray())
-                        Build(child, go.transform);
+                        Build(child, go.transform, within);
                 return go;
             }
 
@@ -184,7 +211,7 @@ namespace UnityEngine
                     return parts.Length > 1 ? (asset as GameObject)?.GetComponent(FindType(parts[1])) : Pick(asset as GameObject, wanted) ?? asset;
                 }
                 string[] bits = text.Substring(1).Split(':');
-                Transform t = bits[0].Length == 0 ? rootObject.transform : rootObject.transform.Find(bits[0])
+                Transform t = bits[0].Length == 0 ? scope : scope.Find(bits[0])
                     ?? throw new ArgumentException(path + ": no object at " + bits[0]);
                 if (bits.Length > 1)
                     return t.gameObject.GetComponent(FindType(bits[1])) ?? throw new ArgumentException(path + ": no " + bits[1] + " on " + bits[0]);

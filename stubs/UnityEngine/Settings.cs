@@ -1,4 +1,5 @@
-// Stand-in for Unity's settings (Screen, Resolution, QualitySettings and its enums, PlayerPrefs, Cursor): plain values held in memory.
+// Stand-in for Unity's settings (Screen, Resolution, QualitySettings and its enums, PlayerPrefs, Cursor): plain values held in memory,
+// PlayerPrefs kept in a file as Unity keeps them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,6 +16,7 @@ namespace UnityEngine
         }
     }
 
+    // As Unity's player at launch, the first use after a start takes the size and mode kept in PlayerPrefs (the "Screenmanager" keys).
     public static class Screen
     {
         private static readonly Resolution[] modes =
@@ -24,10 +26,20 @@ namespace UnityEngine
             new Resolution { width = 2560, height = 1440, refreshRate = 60 }
         };
 
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
-        public static Resolution currentResolution { get; private set; } = modes[1];
+        private static bool launched;
+        private static bool full;
+        private static Resolution current;
+
+        public static int width { get { Launch(); return current.width; } }
+        public static int height { get { Launch(); return current.height; } }
+
+        public static bool fullScreen
+        {
+            get { Launch(); return full; }
+            set { Launch(); full = value; }
+        }
+
+        public static Resolution currentResolution { get { Launch(); return current; } }
 
         public static Resolution[] resolutions
         {
@@ -36,15 +48,25 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-            currentResolution = new Resolution { width = width, height = height, refreshRate = 60 };
+            Launch();
+            full = fullscreen;
+            current = new Resolution { width = width, height = height, refreshRate = 60 };
+        }
+
+        private static void Launch()
+        {
+            if (launched)
+            {
+                return;
+            }
+            launched = true;
+            full = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 1) != 0;
+            current = new Resolution { width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920), height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080), refreshRate = 60 };
         }
 
         internal static void Reset()
         {
-            SetResolution(1920, 1080, true);
+            launched = false;
         }
     }
 
@@ -146,38 +168,62 @@ namespace UnityEngine
         }
     }
 
+    // Kept in PlayerPrefs.json under Application.persistentDataPath (read at the first use after a start, written at each change), so that a
+    // run or a test keeps its own.
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, int> values = new Dictionary<string, int>();
+        private static Dictionary<string, int> values;
+
+        private static string FilePath
+        {
+            get { return System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
+        }
+
+        private static Dictionary<string, int> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = System.IO.File.Exists(FilePath)
+                        ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, int>>(System.IO.File.ReadAllText(FilePath))
+                        : new Dictionary<string, int>();
+                }
+                return values;
+            }
+        }
 
         public static void SetInt(string key, int value)
         {
-            values[key] = value;
+            Values[key] = value;
+            Save();
         }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             int value;
-            return values.TryGetValue(key, out value) ? value : defaultValue;
+            return Values.TryGetValue(key, out value) ? value : defaultValue;
         }
 
         public static bool HasKey(string key)
         {
-            return values.ContainsKey(key);
+            return Values.ContainsKey(key);
         }
 
         public static void DeleteAll()
         {
-            values.Clear();
+            Values.Clear();
+            Save();
         }
 
         public static void Save()
         {
+            System.IO.File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(Values));
         }
 
         internal static void Reset()
         {
-            values.Clear();
+            values = null;
         }
     }
 
