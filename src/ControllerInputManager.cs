@@ -107,7 +107,7 @@ public class ControllerInputManager : Singleton<ControllerInputManager>
             playerControllerPairs.Remove(controllerID);
         }
 
-		nextControllerID--;
+		if (controllerID != ControllerID.KB) nextControllerID--;
 	}
 
 	public void ClearControllerPairs()

@@ -62,9 +62,9 @@ public class AudioSteamTests
     }
 
     [Fact]
-    public void TheMusicCrossfadesFromMenuToLevelTracksDucksForTheScoresAndComesBack()
+    public void TheMusicCrossfadesFromMenuToLevelTracksDucksForTheScoresAndComesBackAfterTheSteamOverlayPaused()
     {
-        Boot.Start();
+        StartWithSteam("Zed", Boot.NewSaveFolder());
         GameController game = Singleton<GameController>.instance;
         MusicPlayer music = AudioController.instance.musicPlayer;
         Assert.True(music.menuMusicPlayer.isPlaying);
@@ -98,8 +98,11 @@ public class AudioSteamTests
         mixer.GetFloat("MusicVolume", out ducked);
         Assert.Equal(level, ducked, 3);
 
-        // Pause, and leave for the main menu: the menu playlist fades back in from its first track.
-        Boot.Press(KeyCode.Escape);
+        // The Steam overlay opening pauses the game; leave for the main menu: the menu playlist fades back in from its first track.
+        SteamAPI.PostCallback(new GameOverlayActivated_t { m_bActive = 1 });
+        Host.Frame();
+        Assert.Equal(0f, Time.timeScale);
+        Assert.NotNull(Object.FindObjectOfType<PauseMenu>());
         Object.FindObjectOfType<ExitGameMenu>().MainMenuButtonPressed();
         Host.Run(0.4f);
         Assert.Same(music.menuTracks[0], music.menuMusicPlayer.clip);

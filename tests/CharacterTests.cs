@@ -68,6 +68,10 @@ public class CharacterTests
         pusher.animator.hat = new GameObject("Hat");
         pusher.animator.hat.transform.SetParent(body.transform, false);
         pusher.animator.characterSounds = new List<SoundEnum>();
+        pusher.animator.leftShoulder = new GameObject("Left Shoulder").transform;
+        pusher.animator.rightShoulder = new GameObject("Right Shoulder").transform;
+        pusher.animator.leftHandTouchPosition = new GameObject("Left Hand").transform;
+        pusher.animator.rightHandTouchPosition = new GameObject("Right Hand").transform;
         return pusher;
     }
 
@@ -90,6 +94,13 @@ public class CharacterTests
         Host.Run(1.2f);
         Assert.True(tutorial == null);
         Input.Release(KeyCode.W);
+
+        // Touching the piece, its hands reach for it (the animator's IK pass).
+        Collide(pusher.gameObject, round.activePushedObject.gameObject);
+        Host.Run(0.6f);
+        Assert.Equal(1f, pusher.animator.animator.GetIKPositionWeight(AvatarIKGoal.RightHand), 1);
+        Vector3 hand = pusher.animator.animator.GetIKPosition(AvatarIKGoal.LeftHand);
+        Assert.True((hand - round.activePushedObject.transform.position).magnitude < 0.87f);
 
         GameObject pit = Inactive("Pit", round, Vector3.zero);
         pit.AddComponent<PusherKillerTrigger>().killMode = PusherKillMode.sitOnGround;

@@ -1,5 +1,4 @@
 using System;
-using Object = UnityEngine.Object;
 using System.Collections.Generic;
 using System.Linq;
 using InControl;
@@ -7,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // Playing a level on the objects its scene holds (LevelScene): ready-up, rounds ended by lock-in or timer, scoring, scoreboard,
 // end game, practice, pause and exit.
@@ -137,7 +137,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void ARoundEndsWhenItsTimerRunsOut()
+    public void ARoundEndsWhenItsTimerRunsOutOrItsPieceTouchesDown()
     {
         Boot.Start();
         Enter(LevelNames.Stonehenge);
@@ -151,6 +151,15 @@ public class PlayTests
         // The piece lay where it started, 8 m from its target: a little for the distance, nothing for the turn.
         Assert.True(Host.RunUntil(() => Menus.ScoreboardActive()));
         Assert.Equal("16", Rows()[0].scoreCards[0].text.text);
+
+        Host.Run(1f);
+        Boot.Press(KeyCode.Return);
+        Assert.True(Host.RunUntil(() => AllIn(RoundState.InRound)));
+        Pushed piece = Controllers()[0].currentRound.activePushedObject;
+        piece.freezeOnContact = true;
+        piece.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = new GameObject("Post") { tag = "Post" } });
+        Host.Frames(2);
+        Assert.True(AllIn(RoundState.EndRound));
     }
 
     [Fact]
@@ -227,6 +236,8 @@ public class PlayTests
         PracticeSelectMenu practice = (PracticeSelectMenu)Menus.GetFullScreenMenu(FullScreenMenus.practiceSelect);
         Assert.Equal(2, Menus.lastPracticeLevel);
         Assert.Same(practice.scrollListItems[2].selectButton.gameObject, Menus.activeEventSystem.currentSelectedGameObject);
+        Boot.Press(KeyCode.Escape);
+        Assert.Equal("Play Stonehenge", ((ExitGameMenu)Menus.GetFullScreenMenu(FullScreenMenus.exitGame)).retryButtonText.text);
     }
 
     [Fact]

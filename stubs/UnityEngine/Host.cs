@@ -1,5 +1,5 @@
-// Stand-in for Unity's player loop: what the engine does each frame (Awake / OnEnable / Start / FixedUpdate / Update / LateUpdate /
-// OnDisable / OnDestroy found by name, coroutines, Invoke, deferred Destroy, Instantiate's copy). Host is the stand-in-only entry that
+// Stand-in for Unity's player loop: what the engine does each frame (Awake / OnEnable / Start / FixedUpdate / Update / the animators'
+// OnAnimatorIK / LateUpdate / OnDisable / OnDestroy found by name, coroutines, Invoke, deferred Destroy, Instantiate's copy). Host is the stand-in-only entry that
 // the example and the tests call in place of the engine.
 using System;
 using System.Collections;
@@ -53,6 +53,11 @@ namespace UnityEngine
             CallAll("Update");
             RunInvokes();
             ResumeCoroutines(null);
+            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
+                if (animator.isActiveAndEnabled)
+                    foreach (MonoBehaviour c in animator.GetComponents<MonoBehaviour>())
+                        if (c.started && c.isActiveAndEnabled)
+                            Send(c, "OnAnimatorIK", 0);
             CallAll("LateUpdate");
             ResumeCoroutines(typeof(WaitForEndOfFrame));
             ProcessDestroys();
