@@ -205,6 +205,7 @@ public class MegaMultiplayerMenu : FullScreenMenu
     public void PlayerNameEntered(MegaMultiplayerListItem item,string enteredName)
     {
         item.SetToAddedMode();
+        MultiplayerController.instance.RemovePlayer(item.playerControllerID);
         MultiplayerController.instance.AddPlayer(enteredName.Trim(), item.playerControllerID);
         this.CheckStartButton();
     }

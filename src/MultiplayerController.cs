@@ -106,13 +106,14 @@ public class MultiplayerController : Singleton<MultiplayerController>, ISavableU
 	public void AddPlayer(string name, ControllerID controllerID)
 	{
 		registeredPlayers.Add(registeredPlayers.Count, new MultiplayerPlayerInfo(registeredPlayers.Count, name, controllerID));
+		Debug.Log("Player added: " + name + " (" + controllerID + ")");
 		MenuSystem.instance.RefreshMultiplayerMenu();
 	}
 
 	public void RemovePlayer(ControllerID controllerID)
 	{
 		bool playerRemoved = false;
-		for(int i = 0; i < 12; i++) // Hard code in max possible players
+		for(int i = 0; i < 16; i++) // Hard code in max possible players
 		{
 			if(registeredPlayers.ContainsKey(i))
 			{

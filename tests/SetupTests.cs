@@ -4,21 +4,35 @@ using InControl;
 using UnityEngine;
 using Xunit;
 
-// Player set-up as players do it from the main menu: versus / co-op with the keyboard and pads, mega co-op joining and teams,
-// and the single player's name from level select.
+// Player set-up as players do it from the main menu: versus and co-op with the keyboard and pads, mega co-op joining, names and
+// teams, and the single player's name changed on level select.
 public class SetupTests
 {
     static MultiplayerController Players { get { return Singleton<MultiplayerController>.instance; } }
 
+    static Dictionary<ControllerID, InputDevice> Pairs { get { return Singleton<ControllerInputManager>.instance.playerControllerPairs; } }
+
+    static string[] Names { get { return Players.registeredPlayers.Values.Select(p => p.playerName).ToArray(); } }
+
+    // The menu that has control now.
     static T Menu<T>() where T : Menu
     {
         return Object.FindObjectsOfType<T>().FirstOrDefault(m => m.hasControl);
     }
 
+    // Boots, moves down the main menu and presses its button (0 single player, 1 versus, 2 co-op, 3 mega co-op).
+    static void StartAndPick(int mainMenuButton)
+    {
+        Boot.Start();
+        for (int i = 0; i < mainMenuButton; i++)
+            Boot.Press(KeyCode.DownArrow, 0.1f);
+        Boot.Press(KeyCode.Return);
+    }
+
     static void Type(string letters)
     {
         foreach (char c in letters)
-            Boot.Press((KeyCode)System.Enum.Parse(typeof(KeyCode), c.ToString()), 0.1f);
+            Boot.Press(c == '<' ? KeyCode.Backspace : (KeyCode)System.Enum.Parse(typeof(KeyCode), c.ToString()), 0.1f);
     }
 
     static InputDevice NewPad()
@@ -28,7 +42,7 @@ public class SetupTests
         return pad;
     }
 
-    static void Tap(InputControl button, float seconds = 0.5f)
+    static void Tap(InputControl button, float seconds = 0.1f)
     {
         button.SetState(true);
         Host.Frame();
@@ -36,84 +50,249 @@ public class SetupTests
         Host.Run(seconds);
     }
 
+    // On the versus / co-op set-up: Add, the keyboard (Return) or the pad (A) answers, the name is typed, then Return / A submits.
+    static void AddPlayer(InputDevice pad, string name)
+    {
+        Boot.Press(KeyCode.Return);
+        if (pad == null)
+            Boot.Press(KeyCode.Return);
+        else
+            Tap(pad.Action1, 0.5f);
+        Type(name);
+        if (pad == null)
+            Boot.Press(KeyCode.Return);
+        else
+            Tap(pad.Action1, 0.5f);
+    }
+
+    // On the mega set-up: the pad joins with A, picks each letter with d-pad up from blank, A after each, A on the blank ends, A submits.
+    static void JoinMega(InputDevice pad, string name)
+    {
+        Tap(pad.Action1);
+        foreach (char letter in name)
+        {
+            for (char c = '@'; c < letter; c++)
+                Tap(pad.DPadUp);
+            Tap(pad.Action1);
+        }
+        Tap(pad.Action1);
+        Tap(pad.Action1);
+    }
+
     [Fact]
     public void VersusPlayersJoinByKeyboardAndPadWithTypedNamesAndAreRemoved()
     {
-        Boot.Start();
-        Boot.Press(KeyCode.DownArrow);
-        Boot.Press(KeyCode.Return);
+        StartAndPick(1);
         MultiplayerMenu menu = Menu<MultiplayerMenu>();
         Assert.Equal("Versus Set Up", menu.titleText.text);
 
         Boot.Press(KeyCode.Return);
-        Assert.NotNull(Menu<AddPlayerPopUp>());
+        Assert.Equal("Player 1: press a button", Menu<AddPlayerPopUp>().titleText.text);
         Boot.Press(KeyCode.Return);
         Type("ALICE");
+        Assert.Equal("ALICE", Menu<TextEntryPopUp>().enteredStringDisplay.text);
         Boot.Press(KeyCode.Return);
-
-        Assert.Equal("ALICE", Players.registeredPlayers[0].playerName);
         Assert.Equal(ControllerID.KB, Players.registeredPlayers[0].playerControllerID);
         Assert.Equal("ALICE", menu.registeredPlayerList[0].text.text);
         Assert.Same(menu.keyboardIcon, menu.registeredPlayerList[0].image.sprite);
+        Assert.Contains("Player added: ALICE (KB)", Debug.lines);
 
-        // A pad joins and spells its name on the pop-up's letter keys: U, T, T, Del, Done.
+        // A pad joins and spells its name on the pop-up's letter keys: up to U, U, left to T, T, T, down to Del, Del, right to Done, Done.
         InputDevice pad = NewPad();
         Boot.Press(KeyCode.Return);
-        Tap(pad.Action1);
+        Tap(pad.Action1, 0.5f);
         foreach (InputControl step in new[] { pad.DPadUp, pad.Action1, pad.DPadLeft, pad.Action1, pad.Action1, pad.DPadDown, pad.Action1, pad.DPadRight, pad.Action1 })
-            Tap(step, 0.1f);
-        Assert.Equal("UT", Players.registeredPlayers[1].playerName);
+            Tap(step);
+        Assert.Equal(new[] { "ALICE", "UT" }, Names);
         Assert.Equal(ControllerID.P1, Players.registeredPlayers[1].playerControllerID);
         Assert.Same(menu.controller1Icon, menu.registeredPlayerList[1].image.sprite);
         Assert.True(menu.startButton.interactable);
 
-        // Back asks first; yes removes everyone and returns to the main menu.
+        // Back asks first; yes removes everyone and frees their controllers, back on the main menu.
         Boot.Press(KeyCode.Escape);
-        Assert.NotNull(Menu<ConfirmationPopUp>());
+        Assert.Equal("Delete registered players and go back?", Menu<ConfirmationPopUp>().contentText.text);
         Boot.Press(KeyCode.Return);
         Assert.Empty(Players.registeredPlayers);
-        Assert.Empty(Singleton<ControllerInputManager>.instance.playerControllerPairs);
+        Assert.Empty(Pairs);
+        Assert.False(menu.registeredPlayerList[0].gameObject.activeSelf);
         Assert.NotNull(Menu<MainMenu>());
+    }
+
+    [Fact]
+    public void NameEntryIgnoresEmptyAndTakenNamesKeepsTwelveLettersAndCancelFreesTheController()
+    {
+        StartAndPick(1);
+        Boot.Press(KeyCode.Return);
+        Boot.Press(KeyCode.Return);
+        Boot.Press(KeyCode.Escape);
+        Assert.Empty(Pairs);
+        Assert.NotNull(Menu<MultiplayerMenu>());
+
+        // The keyboard backed out, so the pad that answers next is still P1.
+        InputDevice pad = NewPad();
+        Boot.Press(KeyCode.Return);
+        Tap(pad.Action1, 0.5f);
+        Tap(pad.Action1);
+        Assert.NotNull(Menu<TextEntryPopUp>());
+        Type("ABCDEFGHIJKLMN");
+        Tap(pad.Action1, 0.5f);
+        Assert.Equal(new[] { "ABCDEFGHIJKL" }, Names);
+        Assert.Equal(ControllerID.P1, Players.registeredPlayers[0].playerControllerID);
+
+        Boot.Press(KeyCode.Return);
+        Boot.Press(KeyCode.Return);
+        Type("ABCDEFGHIJKL");
+        Boot.Press(KeyCode.Return);
+        TextEntryPopUp entry = Menu<TextEntryPopUp>();
+        Assert.NotNull(entry);
+        Type("<<Z");
+        Boot.Press(KeyCode.Return);
+        Assert.Equal(new[] { "ABCDEFGHIJKL", "ABCDEFGHIJZ" }, Names);
+        Assert.False(entry);
+    }
+
+    [Fact]
+    public void CoopStartsWithTwoToFourPlayersAsOneTeamAndComesBackFromLevelSelect()
+    {
+        StartAndPick(2);
+        MultiplayerMenu menu = Menu<MultiplayerMenu>();
+        Assert.Equal("Co-op Set Up", menu.titleText.text);
+        AddPlayer(null, "KAY");
+        Assert.False(menu.startButton.interactable);
+        for (int i = 1; i < 4; i++)
+            AddPlayer(NewPad(), "PAD" + (char)('A' + i));
+        Assert.Equal(new[] { "KAY", "PADB", "PADC", "PADD" }, Names);
+        Assert.False(menu.addButton.interactable);
+        Assert.Same(menu.startButton.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+
+        Boot.Press(KeyCode.Return, 1f);
+        Assert.NotNull(Menu<LevelSelectMenu>());
+        Assert.Equal(new[] { 0, 1, 2, 3 }, Assert.Single(Players.teams).Value);
+        Assert.False(Menu<LevelSelectMenu>().nameChangeGroup.activeSelf);
+        Boot.Press(KeyCode.Escape, 1f);
+        Assert.Same(menu, Menu<MultiplayerMenu>());
+        Assert.Equal(4, Players.GetRegisteredPlayerCount());
     }
 
     [Fact]
     public void FourPadsJoinMegaCoopSpellTheirNamesAndAreSplitIntoTwoTeams()
     {
-        Boot.Start();
-        for (int i = 0; i < 3; i++)
-            Boot.Press(KeyCode.DownArrow, 0.1f);
-        Boot.Press(KeyCode.Return);
+        StartAndPick(3);
         MegaMultiplayerMenu menu = Menu<MegaMultiplayerMenu>();
         Assert.True(Players.isCooperativeMode);
+        Assert.Equal("Press 'A/Enter' to join", menu.listItems[0].generalText.text);
 
         List<InputDevice> pads = new List<InputDevice>();
         foreach (string name in new[] { "AB", "C", "D", "E" })
         {
-            InputDevice pad = NewPad();
-            pads.Add(pad);
-            Tap(pad.Action1, 0.1f);
-            foreach (char letter in name)
-            {
-                for (char c = '@'; c < letter; c++)
-                    Tap(pad.DPadUp, 0.1f);
-                Tap(pad.Action1, 0.1f);
-            }
-            Tap(pad.Action1, 0.1f);
             Assert.False(menu.startButton.interactable);
-            Tap(pad.Action1, 0.1f);
+            pads.Add(NewPad());
+            JoinMega(pads.Last(), name);
         }
-        Assert.Equal(new[] { "AB", "C", "D", "E" }, Players.registeredPlayers.Values.Select(p => p.playerName));
+        Assert.Equal(new[] { "AB", "C", "D", "E" }, Names);
+        Assert.Equal("B", menu.listItems[0].nameDinkers[1].letter.text);
         Assert.True(menu.startButton.interactable);
 
         // Any joined player goes on; the team screen splits them over two teams, and the third moves to the second.
-        Tap(pads[0].Action1);
+        Tap(pads[0].Action1, 0.5f);
         MegaTeamSetupMenu teams = Menu<MegaTeamSetupMenu>();
         Assert.Equal(new[] { 0, 1, 0, 1 }, Enumerable.Range(0, 4).Select(p => teams.playerTeams[p]));
         Tap(pads[2].DPadRight);
-        Assert.Equal(3, teams.GetTeamCount(1));
-        Tap(pads[0].Action1);
+        Assert.Equal(new[] { "C", "D", "E" }, teams.teamGroups[1].icons.Take(3).Select(i => i.nameText.text));
+        Tap(pads[0].Action1, 0.5f);
         Assert.Equal(new[] { 0 }, Players.teams[0]);
         Assert.Equal(new[] { 1, 2, 3 }, Players.teams[1]);
+        Assert.Contains("Registered 2 teams", Debug.lines);
+        Assert.NotNull(Menu<LevelSelectMenu>());
+    }
+
+    [Fact]
+    public void MegaCoopBackStepsOutOneLevelAtATime()
+    {
+        StartAndPick(3);
+        MegaMultiplayerMenu menu = Menu<MegaMultiplayerMenu>();
+
+        // The keyboard joins with Return and picks letters with the arrows; alone it can't go on.
+        Boot.Press(KeyCode.Return);
+        Boot.Press(KeyCode.UpArrow, 0.1f);
+        Boot.Press(KeyCode.DownArrow, 0.1f);
+        Boot.Press(KeyCode.DownArrow, 0.1f);
+        Boot.Press(KeyCode.Space, 0.1f);
+        Boot.Press(KeyCode.Space, 0.1f);
+        Boot.Press(KeyCode.Space, 0.1f);
+        Assert.Equal(new[] { "Z" }, Names);
+        Boot.Press(KeyCode.Return);
+        Assert.Same(menu, Menu<MegaMultiplayerMenu>());
+
+        // Back takes an added player back to their name, where a new one replaces the old; back again while naming leaves.
+        Boot.Press(KeyCode.Escape);
+        Assert.True(menu.listItems[0].enteringName);
+        Boot.Press(KeyCode.DownArrow, 0.1f);
+        Boot.Press(KeyCode.Space, 0.1f);
+        Boot.Press(KeyCode.Space, 0.1f);
+        Boot.Press(KeyCode.Space, 0.1f);
+        Assert.Equal(new[] { "Y" }, Names);
+        Boot.Press(KeyCode.Escape);
+        Boot.Press(KeyCode.Escape);
+        Assert.Empty(Names);
+        Assert.Empty(Pairs);
+
+        // With a pad joined, a keyboard that hasn't joined asks before leaving; with nobody, back leaves at once.
+        JoinMega(NewPad(), "P");
+        Boot.Press(KeyCode.Escape);
+        Boot.Press(KeyCode.Return, 1f);
+        Assert.Empty(Names);
+        Assert.False(Players.isCooperativeMode);
+        Assert.NotNull(Menu<MainMenu>());
+        Boot.Press(KeyCode.Return);
+        Boot.Press(KeyCode.Escape, 1f);
+        Assert.NotNull(Menu<MainMenu>());
+    }
+
+    [Fact]
+    public void ATeamTakesFourAndThePlayerMovesOnToTheNextWithRoomAndBackKeepsThePlayers()
+    {
+        StartAndPick(3);
+        List<InputDevice> pads = new List<InputDevice>();
+        for (int i = 0; i < 6; i++)
+        {
+            pads.Add(NewPad());
+            JoinMega(pads[i], ((char)('A' + i)).ToString());
+        }
+        Tap(pads[0].Action1, 0.5f);
+        MegaTeamSetupMenu teams = Menu<MegaTeamSetupMenu>();
+        Assert.Equal(new[] { 3, 3, 0, 0 }, Enumerable.Range(0, 4).Select(teams.GetTeamCount));
+
+        Tap(pads[1].DPadLeft);
+        Tap(pads[3].DPadLeft);
+        Tap(pads[5].DPadLeft);
+        Assert.Equal(new[] { 4, 0, 0, 2 }, Enumerable.Range(0, 4).Select(teams.GetTeamCount));
+        Assert.Equal(3, teams.playerTeams[5]);
+
+        // Back: the set-up shows everyone as added, and any of them goes on again.
+        Boot.Press(KeyCode.Escape, 1f);
+        MegaMultiplayerMenu menu = Menu<MegaMultiplayerMenu>();
+        Assert.True(menu.listItems[5].added);
+        Assert.Equal("F", menu.listItems[5].nameDinkers[0].letter.text);
+        Tap(pads[4].Action1, 0.5f);
+        Assert.Same(teams, Menu<MegaTeamSetupMenu>());
+    }
+
+    [Fact]
+    public void APlayerPastTheTwelfthWhoLeavesIsRemoved()
+    {
+        StartAndPick(3);
+        List<InputDevice> pads = new List<InputDevice>();
+        for (int i = 0; i < 13; i++)
+        {
+            pads.Add(NewPad());
+            JoinMega(pads[i], ((char)('A' + i)).ToString());
+        }
+        Assert.Equal(13, Names.Length);
+        Tap(pads[12].Action2);
+        Tap(pads[12].Action2);
+        Assert.Equal(12, Names.Length);
+        Assert.DoesNotContain("M", Names);
     }
 
     [Fact]
@@ -127,8 +306,7 @@ public class SetupTests
         Boot.Press(KeyCode.DownArrow, 0.1f);
         Boot.Press(KeyCode.RightArrow, 0.1f);
         Boot.Press(KeyCode.Return);
-        Type("ZOEX");
-        Boot.Press(KeyCode.Backspace, 0.1f);
+        Type("ZOEX<");
         Boot.Press(KeyCode.Return);
         Assert.Equal("ZOE", levelSelect.nameText.text);
 

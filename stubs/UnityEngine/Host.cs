@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop: what the engine does each frame (Awake / OnEnable / Start / FixedUpdate / Update / the animators'
-// OnAnimatorIK / LateUpdate / OnDisable / OnDestroy found by name, coroutines, Invoke, deferred Destroy, Instantiate's copy). Host is the stand-in-only entry that
-// the example and the tests call in place of the engine.
+// OnAnimatorIK / LateUpdate / OnDisable / OnDestroy found by name, coroutines, Invoke, deferred Destroy, Instantiate's copy). Host is the
+// stand-in-only entry that the example and the tests call in place of the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
