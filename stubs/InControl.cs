@@ -37,7 +37,6 @@ namespace InControl
         private float lastValue;
 
         public float Value { get { return thisValue; } }
-        public float LastValue { get { return lastValue; } }
         public bool IsPressed { get { return thisValue != 0f; } }
         public bool LastState { get { return lastValue != 0f; } }
         public bool WasPressed { get { return IsPressed && !LastState; } }
@@ -73,11 +72,6 @@ namespace InControl
         {
             return control != null && control.IsPressed;
         }
-
-        public static implicit operator float(OneAxisInputControl control)
-        {
-            return control == null ? 0f : control.Value;
-        }
     }
 
     public class InputControl : OneAxisInputControl
@@ -99,7 +93,6 @@ namespace InControl
     public class TwoAxisInputControl
     {
         private Vector2 thisValue;
-        private Vector2 lastValue;
 
         public TwoAxisInputControl(InputControl up, InputControl down, InputControl left, InputControl right)
         {
@@ -118,41 +111,16 @@ namespace InControl
         public float Y { get { return thisValue.y; } }
         public Vector2 Value { get { return thisValue; } }
         public Vector2 Vector { get { return thisValue; } }
-        public Vector2 LastValue { get { return lastValue; } }
         public bool IsPressed { get { return thisValue != Vector2.zero; } }
-        public bool LastState { get { return lastValue != Vector2.zero; } }
-        public bool WasPressed { get { return IsPressed && !LastState; } }
-        public bool WasReleased { get { return !IsPressed && LastState; } }
-        public bool HasChanged { get { return thisValue != lastValue; } }
-
-        // Stand-in only: sets the four directions' raw values, read at the next InputManager.Update().
-        public void SetValue(Vector2 value)
-        {
-            Up.SetValue(Mathf.Max(0f, value.y));
-            Down.SetValue(Mathf.Max(0f, -value.y));
-            Left.SetValue(Mathf.Max(0f, -value.x));
-            Right.SetValue(Mathf.Max(0f, value.x));
-        }
-
-        public void SetValue(float x, float y)
-        {
-            SetValue(new Vector2(x, y));
-        }
 
         internal void Commit()
         {
-            lastValue = thisValue;
             thisValue = Vector2.ClampMagnitude(new Vector2(Right.Value - Left.Value, Up.Value - Down.Value), 1f);
         }
 
         public static implicit operator bool(TwoAxisInputControl control)
         {
             return control != null && control.IsPressed;
-        }
-
-        public static implicit operator Vector2(TwoAxisInputControl control)
-        {
-            return control == null ? Vector2.zero : control.Value;
         }
     }
 
@@ -206,8 +174,6 @@ namespace InControl
         public InputControl DPadRight { get { return GetControl(InputControlType.DPadRight); } }
         public InputControl Action1 { get { return GetControl(InputControlType.Action1); } }
         public InputControl Action2 { get { return GetControl(InputControlType.Action2); } }
-        public InputControl Action3 { get { return GetControl(InputControlType.Action3); } }
-        public InputControl Action4 { get { return GetControl(InputControlType.Action4); } }
         public InputControl Command { get { return GetControl(InputControlType.Command); } }
         public bool CommandWasPressed { get { return Command.WasPressed; } }
 
@@ -267,28 +233,11 @@ namespace InControl
             Host.BeforeFrame += Update;
         }
 
-        // The attached devices (a host or a test adds and removes them, directly or with Attach/DetachDevice).
+        // The attached devices (a host or a test adds and removes them).
         public static List<InputDevice> Devices { get; private set; } = new List<InputDevice>();
 
         // The device whose controls changed last, or InputDevice.Null.
         public static InputDevice ActiveDevice { get; private set; } = InputDevice.Null;
-
-        public static void AttachDevice(InputDevice device)
-        {
-            if (device != null && !Devices.Contains(device))
-            {
-                Devices.Add(device);
-            }
-        }
-
-        public static void DetachDevice(InputDevice device)
-        {
-            Devices.Remove(device);
-            if (ActiveDevice == device)
-            {
-                ActiveDevice = InputDevice.Null;
-            }
-        }
 
         // Stand-in only: one frame of input (Host.Frame() calls it through Host.BeforeFrame); controls take the raw values set on them.
         public static void Update()

@@ -96,7 +96,6 @@ namespace MonsterLove.StateMachine
         private readonly MonoBehaviour component;
         private readonly Dictionary<T, StateMapping> stateLookup = new Dictionary<T, StateMapping>();
 
-        private StateMapping lastState;
         private StateMapping currentState;
         private StateMapping destinationState;
         private bool isInTransition;
@@ -204,13 +203,6 @@ namespace MonsterLove.StateMachine
             return engine.Initialize<T>(component);
         }
 
-        public static StateMachine<T> Initialize(MonoBehaviour component, T startState)
-        {
-            StateMachine<T> fsm = Initialize(component);
-            fsm.ChangeState(startState);
-            return fsm;
-        }
-
         public MonoBehaviour Component { get { return component; } }
         public bool IsInTransition { get { return isInTransition; } }
         public T State { get { return currentState == null ? default(T) : currentState.state; } }
@@ -294,7 +286,6 @@ namespace MonsterLove.StateMachine
                     currentState.ExitCall();
                     currentState.Finally();
                 }
-                lastState = currentState;
                 currentState = nextState;
                 currentState.EnterCall();
             }
@@ -326,7 +317,6 @@ namespace MonsterLove.StateMachine
                 currentState.Finally();
             }
 
-            lastState = currentState;
             currentState = destinationState;
 
             if (currentState.hasEnterRoutine)

@@ -7,17 +7,13 @@ namespace Steamworks
 {
     public enum ELeaderboardSortMethod
     {
-        k_ELeaderboardSortMethodNone = 0,
         k_ELeaderboardSortMethodAscending = 1,
         k_ELeaderboardSortMethodDescending = 2
     }
 
     public enum ELeaderboardDisplayType
     {
-        k_ELeaderboardDisplayTypeNone = 0,
-        k_ELeaderboardDisplayTypeNumeric = 1,
-        k_ELeaderboardDisplayTypeTimeSeconds = 2,
-        k_ELeaderboardDisplayTypeTimeMilliSeconds = 3
+        k_ELeaderboardDisplayTypeNumeric = 1
     }
 
     public enum ELeaderboardDataRequest
@@ -29,15 +25,12 @@ namespace Steamworks
 
     public enum ELeaderboardUploadScoreMethod
     {
-        k_ELeaderboardUploadScoreMethodNone = 0,
         k_ELeaderboardUploadScoreMethodKeepBest = 1,
         k_ELeaderboardUploadScoreMethodForceUpdate = 2
     }
 
     public struct CSteamID : IEquatable<CSteamID>
     {
-        public static readonly CSteamID Nil = new CSteamID();
-
         public ulong m_SteamID;
 
         public CSteamID(ulong steamID)
@@ -96,7 +89,6 @@ namespace Steamworks
         public CSteamID m_steamIDUser;
         public int m_nGlobalRank;
         public int m_nScore;
-        public int m_cDetails;
     }
 
     public struct LeaderboardFindResult_t
@@ -127,7 +119,6 @@ namespace Steamworks
 
     public struct GameOverlayActivated_t
     {
-        public const int k_iCallback = 331;
         public byte m_bActive;
     }
 
@@ -257,8 +248,6 @@ namespace Steamworks
         {
             return new CallResult<T>(func);
         }
-
-        public bool IsActive() { return call.m_SteamAPICall != 0; }
 
         // Waits for this call's result (one call at a time: a new Set replaces the last).
         public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)

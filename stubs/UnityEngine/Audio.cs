@@ -1,4 +1,4 @@
-// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener, UnityEngine.Audio's AudioMixer and its groups and snapshots): plain values and play state by the clock, no sound.
+// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener, UnityEngine.Audio's AudioMixer and its groups): plain values and play state by the clock, no sound.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -7,7 +7,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
 
         public float length
@@ -20,7 +19,6 @@ namespace UnityEngine
             AudioClip clip = new AudioClip();
             clip.name = name;
             clip.samples = lengthSamples;
-            clip.channels = channels;
             clip.frequency = frequency;
             return clip;
         }
@@ -30,16 +28,12 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         private bool playing;
-        private bool paused;
         private float startedAt;
-        private float pausedAt;
-        private float oneShotEndsAt = float.NegativeInfinity;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float spatialBlend { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -50,18 +44,14 @@ namespace UnityEngine
 
         private float Elapsed
         {
-            get { return (paused ? pausedAt : Now) - startedAt; }
+            get { return Now - startedAt; }
         }
 
         public bool isPlaying
         {
             get
             {
-                if (!paused && Now < oneShotEndsAt)
-                {
-                    return true;
-                }
-                if (!playing || paused || clip == null)
+                if (!playing || clip == null)
                 {
                     return false;
                 }
@@ -69,66 +59,15 @@ namespace UnityEngine
             }
         }
 
-        public float time
-        {
-            get
-            {
-                if (!playing || clip == null)
-                {
-                    return 0f;
-                }
-                float elapsed = Elapsed;
-                if (clip.length <= 0f)
-                {
-                    return 0f;
-                }
-                return loop ? elapsed % clip.length : System.Math.Min(elapsed, clip.length);
-            }
-            set
-            {
-                startedAt = (paused ? pausedAt : Now) - value;
-            }
-        }
-
         public void Play()
         {
             playing = true;
-            paused = false;
             startedAt = Now;
         }
 
         public void Stop()
         {
             playing = false;
-            paused = false;
-            oneShotEndsAt = float.NegativeInfinity;
-        }
-
-        public void Pause()
-        {
-            if (!paused)
-            {
-                paused = true;
-                pausedAt = Now;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (paused)
-            {
-                paused = false;
-                startedAt += Now - pausedAt;
-            }
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip == null)
-            {
-                return;
-            }
-            oneShotEndsAt = System.Math.Max(oneShotEndsAt, Now + clip.length);
         }
     }
 
@@ -152,25 +91,12 @@ namespace UnityEngine.Audio
         public AudioMixer audioMixer { get; internal set; }
     }
 
-    public class AudioMixerSnapshot : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-
-        public void TransitionTo(float timeToReach)
-        {
-            audioMixer.currentSnapshot = this;
-        }
-    }
-
-    // The exposed parameters are a dictionary. The mixer asset isn't here, so a group or snapshot
+    // The exposed parameters are a dictionary. The mixer asset isn't here, so a group
     // that is asked for by name is made on first use.
     public class AudioMixer : Object
     {
         private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         private readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
-        private readonly List<AudioMixerSnapshot> snapshots = new List<AudioMixerSnapshot>();
-
-        public AudioMixerSnapshot currentSnapshot { get; internal set; }
 
         public bool SetFloat(string name, float value)
         {
@@ -181,11 +107,6 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value)
         {
             return parameters.TryGetValue(name, out value);
-        }
-
-        public bool ClearFloat(string name)
-        {
-            return parameters.Remove(name);
         }
 
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
@@ -202,19 +123,6 @@ namespace UnityEngine.Audio
                 found.Add(group);
             }
             return found.ToArray();
-        }
-
-        public AudioMixerSnapshot FindSnapshot(string name)
-        {
-            AudioMixerSnapshot snapshot = snapshots.Find(s => s.name == name);
-            if (snapshot == null)
-            {
-                snapshot = new AudioMixerSnapshot();
-                snapshot.name = name;
-                snapshot.audioMixer = this;
-                snapshots.Add(snapshot);
-            }
-            return snapshot;
         }
     }
 }

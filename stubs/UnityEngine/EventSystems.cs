@@ -52,11 +52,6 @@ namespace UnityEngine.EventSystems
         void OnDeselect(BaseEventData eventData);
     }
 
-    public interface IUpdateSelectedHandler : IEventSystemHandler
-    {
-        void OnUpdateSelected(BaseEventData eventData);
-    }
-
     public interface IMoveHandler : IEventSystemHandler
     {
         void OnMove(AxisEventData eventData);
@@ -65,11 +60,6 @@ namespace UnityEngine.EventSystems
     public interface ISubmitHandler : IEventSystemHandler
     {
         void OnSubmit(BaseEventData eventData);
-    }
-
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
     }
 
     // The base of the UI components: Unity's messages as protected virtual methods (the host calls them by name).
@@ -99,30 +89,12 @@ namespace UnityEngine.EventSystems
         {
             return isActiveAndEnabled;
         }
-
-        public bool IsDestroyed()
-        {
-            return this == null;
-        }
     }
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-
-        public virtual bool used
-        {
-            get { return m_Used; }
-        }
-
         public virtual void Reset()
         {
-            m_Used = false;
-        }
-
-        public virtual void Use()
-        {
-            m_Used = true;
         }
     }
 
@@ -133,11 +105,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
             m_EventSystem = eventSystem;
-        }
-
-        public BaseInputModule currentInputModule
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentInputModule : null; }
         }
 
         public GameObject selectedObject
@@ -155,12 +122,10 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
 
         public AxisEventData(EventSystem eventSystem) : base(eventSystem)
         {
-            moveVector = Vector2.zero;
             moveDir = MoveDirection.None;
         }
     }
@@ -170,8 +135,7 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left = 0,
-            Right = 1,
-            Middle = 2
+            Right = 1
         }
 
         public List<GameObject> hovered = new List<GameObject>();
@@ -179,21 +143,16 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject rawPointerPress { get; set; }
-        public GameObject lastPress { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
         public bool eligibleForClick { get; set; }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public float clickTime { get; set; }
-        public int clickCount { get; set; }
         public InputButton button { get; set; }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
-            pointerId = -1;
             button = InputButton.Left;
         }
     }
@@ -205,17 +164,6 @@ namespace UnityEngine.EventSystems
         public float distance;
         public int index;
         public int depth;
-        public Vector2 screenPosition;
-
-        public bool isValid
-        {
-            get { return module != null && gameObject != null; }
-        }
-
-        public void Clear()
-        {
-            this = default(RaycastResult);
-        }
     }
 
     public abstract class BaseRaycaster : UIBehaviour
@@ -250,10 +198,6 @@ namespace UnityEngine.EventSystems
         private bool m_SelectionGuard;
         private BaseEventData m_DummyData;
 
-        [SerializeField] private GameObject m_FirstSelected;
-        [SerializeField] private bool m_sendNavigationEvents = true;
-        [SerializeField] private int m_DragThreshold = 10;
-
         // The first enabled EventSystem (destroyed ones are dropped).
         public static EventSystem current
         {
@@ -273,32 +217,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents
-        {
-            get { return m_sendNavigationEvents; }
-            set { m_sendNavigationEvents = value; }
-        }
-
-        public int pixelDragThreshold
-        {
-            get { return m_DragThreshold; }
-            set { m_DragThreshold = value; }
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get { return m_FirstSelected; }
-            set { m_FirstSelected = value; }
-        }
-
         public GameObject currentSelectedGameObject
         {
             get { return m_CurrentSelected; }
-        }
-
-        public BaseInputModule currentInputModule
-        {
-            get { return m_CurrentInputModule; }
         }
 
         public bool alreadySelecting
@@ -374,16 +295,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             raycastResults.Sort((a, b) => b.depth.CompareTo(a.depth));
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return m_CurrentInputModule != null && m_CurrentInputModule.IsPointerOverGameObject(pointerId);
         }
 
         protected override void OnEnable()
@@ -534,11 +445,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public virtual bool IsPointerOverGameObject(int pointerId)
-        {
-            return false;
-        }
-
         protected static RaycastResult FindFirstRaycast(List<RaycastResult> candidates)
         {
             foreach (RaycastResult candidate in candidates)
@@ -576,7 +482,6 @@ namespace UnityEngine.EventSystems
                 m_AxisEventData = new AxisEventData(eventSystem);
             }
             m_AxisEventData.Reset();
-            m_AxisEventData.moveVector = new Vector2(x, y);
             m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
             return m_AxisEventData;
         }
@@ -663,10 +568,8 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick(ValidateEventData<PointerEventData>(e));
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, e) => h.OnSelect(e);
         public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, e) => h.OnDeselect(e);
-        public static readonly EventFunction<IUpdateSelectedHandler> updateSelectedHandler = (h, e) => h.OnUpdateSelected(e);
         public static readonly EventFunction<IMoveHandler> moveHandler = (h, e) => h.OnMove(ValidateEventData<AxisEventData>(e));
         public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
-        public static readonly EventFunction<ICancelHandler> cancelHandler = (h, e) => h.OnCancel(e);
 
         public static T ValidateEventData<T>(BaseEventData data) where T : class
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events (UnityEvent, UnityAction): runtime listeners, plus the persistent (prefab-wired) calls, found by name through reflection.
+// Stand-in for Unity's UnityEngine.Events (UnityEvent): the persistent (prefab-wired) calls, found by name through reflection.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,9 +7,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -43,29 +40,6 @@ namespace UnityEngine.Events
             }
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
-
-        public int GetPersistentEventCount()
-        {
-            return persistentCalls.Count;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return persistentCalls[index].methodName;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return persistentCalls[index].target as Object;
-        }
-
-        // As Unity: removes the listeners added from code, not the persistent ones.
-        public void RemoveAllListeners()
-        {
-            ClearRuntimeListeners();
-        }
-
-        protected abstract void ClearRuntimeListeners();
 
         protected void InvokePersistent(object[] eventArgs)
         {
@@ -173,73 +147,18 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        // Runtime listeners: not copied by Instantiate, as in Unity.
-        [NonSerialized] private List<UnityAction> calls;
-
-        private List<UnityAction> Calls
-        {
-            get { return calls ?? (calls = new List<UnityAction>()); }
-        }
-
-        public void AddListener(UnityAction call)
-        {
-            Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Calls.RemoveAll(c => c == call);
-        }
-
-        protected override void ClearRuntimeListeners()
-        {
-            Calls.Clear();
-        }
-
-        // As Unity: the persistent calls first, then the runtime ones.
         public void Invoke()
         {
             InvokePersistent(new object[0]);
-            foreach (UnityAction call in Calls.ToArray())
-            {
-                call();
-            }
         }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        // Runtime listeners: not copied by Instantiate, as in Unity.
-        [NonSerialized] private List<UnityAction<T0>> calls;
-
-        private List<UnityAction<T0>> Calls
-        {
-            get { return calls ?? (calls = new List<UnityAction<T0>>()); }
-        }
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Calls.RemoveAll(c => c == call);
-        }
-
-        protected override void ClearRuntimeListeners()
-        {
-            Calls.Clear();
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
-            foreach (UnityAction<T0> call in Calls.ToArray())
-            {
-                call(arg0);
-            }
         }
     }
 }

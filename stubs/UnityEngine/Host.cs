@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: what the engine does each frame (Awake / OnEnable / Start / FixedUpdate / Update / the animators'
-// OnAnimatorIK / LateUpdate / OnDisable / OnDestroy found by name, coroutines, Invoke, deferred Destroy, Instantiate's copy). Host is the
+// OnAnimatorIK / LateUpdate / OnDisable / OnDestroy found by name, coroutines, deferred Destroy, Instantiate's copy). Host is the
 // stand-in-only entry that the example and the tests call in place of the engine.
 using System;
 using System.Collections;
@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> liveObjects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
@@ -51,7 +50,6 @@ namespace UnityEngine
                 ResumeCoroutines(typeof(WaitForFixedUpdate));
             }
             CallAll("Update");
-            RunInvokes();
             ResumeCoroutines(null);
             foreach (Animator animator in Object.FindObjectsOfType<Animator>())
                 if (animator.isActiveAndEnabled)
@@ -95,7 +93,6 @@ namespace UnityEngine
             }
             liveObjects.Clear();
             coroutines.Clear();
-            invokes.Clear();
             pendingDestroys.Clear();
             quitRequested = false;
             Time.Reset();
@@ -172,9 +169,6 @@ namespace UnityEngine
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
             Debug.LogException(e);
         }
-
-        /// <summary>Sends a message (e.g. OnTriggerEnter with its Collider) to every script on the object, as the physics engine would.</summary>
-        public static void SendMessage(GameObject target, string name, object arg = null) { target.SendMessage(name, arg); }
 
         static void Wake(Component c)
         {
@@ -308,7 +302,6 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 StopCoroutines(mb, co => true);
-                invokes.RemoveAll(i => i.owner == mb);
                 if (c.awoken)
                     Send(c, "OnDestroy", null);
             }
@@ -548,34 +541,6 @@ namespace UnityEngine
                     Step(co);
             }
         }
-
-        internal sealed class PendingInvoke
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float time;
-            public float repeat;
-        }
-
-        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeat)
-        {
-            invokes.Add(new PendingInvoke { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
-        }
-
-        static void RunInvokes()
-        {
-            foreach (PendingInvoke i in invokes.ToList())
-            {
-                if (i.time > Time.time || !invokes.Contains(i))
-                    continue;
-                if (i.repeat >= 0f)
-                    i.time += Mathf.Max(i.repeat, Time.fixedDeltaTime);
-                else
-                    invokes.Remove(i);
-                if (!i.owner.destroyed && i.owner.gameObject.activeInHierarchy)
-                    Send(i.owner, i.method, null);
-            }
-        }
     }
 
     public class YieldInstruction { }
@@ -623,31 +588,11 @@ namespace UnityEngine
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal int readyFrame;
 
         public bool allowSceneActivation = true;
-
-        public int priority;
 
         public bool isDone { get { return Time.frameCount >= readyFrame && allowSceneActivation; } }
 

@@ -15,24 +15,13 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezePosition = 14,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotation = 112
     }
 
     [System.Flags]
     public enum CollisionFlags
     {
-        None = 0,
-        Sides = 1,
-        Above = 2,
-        Below = 4
+        None = 0
     }
 
     public class Rigidbody : Component
@@ -188,8 +177,6 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        public bool isGrounded { get; set; }
-
         // No collision: the transform moves by the whole vector.
         public CollisionFlags Move(Vector3 motion)
         {
@@ -201,13 +188,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-
-        public ContactPoint(Vector3 point, Vector3 normal)
-        {
-            this.point = point;
-            this.normal = normal;
-        }
     }
 
     // Built by a test (no physics sends it): set the other body's collider and/or rigidbody.

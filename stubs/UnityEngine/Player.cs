@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float frame)
@@ -66,11 +65,6 @@ namespace UnityEngine
 
         public static void Release(KeyCode key) { holding.Remove(key); }
 
-        /// <summary>Stand-in only: a virtual axis or button of Unity's input settings, as a pad would set it.</summary>
-        public static void SetAxis(string name, float value) { axes[name] = value; }
-
-        public static void SetButton(string name, bool down) { buttons[name] = down; }
-
         internal static void Advance()
         {
             previous = held;
@@ -97,13 +91,7 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && previous.Contains(key); }
 
-        public static bool anyKey { get { return held.Count > 0; } }
-
-        public static bool anyKeyDown { get { foreach (KeyCode k in held) if (!previous.Contains(k)) return true; return false; } }
-
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         static bool Button(string name) { return buttons.TryGetValue(name, out bool b) && b; }
 
@@ -127,36 +115,18 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
 
-        public static void Log(object message, Object context) { Log(message); }
-
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-
         public static void LogWarning(object message) { Write("Warning: " + message); }
-
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
 
         public static void LogError(object message) { Write("Error: " + message); }
 
-        public static void LogError(object message, Object context) { LogError(message); }
-
         public static void LogException(Exception exception) { Write("Exception: " + exception); }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
     }
-
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer }
 
     public static class Application
     {
         static string dataPath;
 
         public static bool isPlaying = true;
-        public static bool isEditor = false;
-        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate = -1;
-        public static bool runInBackground;
 
         /// <summary>Where the game keeps its saves: settable, so that tests and runs use their own folder (UNITY_PERSISTENT_DATA_PATH, else the user's data folder).</summary>
         public static string persistentDataPath
@@ -201,34 +171,10 @@ namespace UnityEngine
     public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
         public readonly float min, max;
 
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public RequireComponent(Type type) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
 }

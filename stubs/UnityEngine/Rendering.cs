@@ -39,12 +39,6 @@ namespace UnityEngine
         public Texture2D()
         {
         }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Sprite : Object
@@ -97,12 +91,6 @@ namespace UnityEngine
         public void SetTexture(string propertyName, Texture value)
         {
             textures[propertyName] = value;
-        }
-
-        public Texture GetTexture(string propertyName)
-        {
-            Texture value;
-            return textures.TryGetValue(propertyName, out value) ? value : null;
         }
     }
 
@@ -188,11 +176,6 @@ namespace UnityEngine
         {
             positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return positions[index];
-        }
     }
 
     public class TextMesh : Component
@@ -215,31 +198,8 @@ namespace UnityEngine
 
     public enum HumanBodyBones
     {
-        Hips = 0,
-        LeftUpperLeg = 1,
-        RightUpperLeg = 2,
-        LeftLowerLeg = 3,
-        RightLowerLeg = 4,
-        LeftFoot = 5,
-        RightFoot = 6,
         Spine = 7,
-        Chest = 8,
-        Neck = 9,
-        Head = 10,
-        LeftShoulder = 11,
-        RightShoulder = 12,
-        LeftUpperArm = 13,
-        RightUpperArm = 14,
-        LeftLowerArm = 15,
-        RightLowerArm = 16,
-        LeftHand = 17,
-        RightHand = 18,
-        LeftToes = 19,
-        RightToes = 20,
-        LeftEye = 21,
-        RightEye = 22,
-        Jaw = 23,
-        UpperChest = 54
+        Chest = 8
     }
 
     public class RuntimeAnimatorController : Object
@@ -255,7 +215,6 @@ namespace UnityEngine
         private readonly Dictionary<AvatarIKGoal, float> ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
         public Vector3 lookAtPosition { get; private set; }
         public float lookAtWeight { get; private set; }
         // The state that Play or CrossFade last entered (stand-in only: Unity shows it through AnimatorStateInfo).
@@ -312,12 +271,6 @@ namespace UnityEngine
             ikRotations[goal] = goalRotation;
         }
 
-        public Quaternion GetIKRotation(AvatarIKGoal goal)
-        {
-            Quaternion value;
-            return ikRotations.TryGetValue(goal, out value) ? value : Quaternion.identity;
-        }
-
         public void SetIKPositionWeight(AvatarIKGoal goal, float value)
         {
             ikPositionWeights[goal] = value;
@@ -332,12 +285,6 @@ namespace UnityEngine
         public void SetIKRotationWeight(AvatarIKGoal goal, float value)
         {
             ikRotationWeights[goal] = value;
-        }
-
-        public float GetIKRotationWeight(AvatarIKGoal goal)
-        {
-            float value;
-            return ikRotationWeights.TryGetValue(goal, out value) ? value : 0f;
         }
 
         public void SetLookAtPosition(Vector3 lookAtPosition)
@@ -362,13 +309,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-        private string playingClip;
-
-        public bool isPlaying
-        {
-            get { return playingClip != null; }
-        }
-
         public AnimationState this[string name]
         {
             get
@@ -386,18 +326,11 @@ namespace UnityEngine
         public bool Play(string animation)
         {
             AnimationState state = this[animation];
-            playingClip = state.name;
             return true;
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return playingClip == name;
         }
 
         public void Stop()
         {
-            playingClip = null;
         }
     }
 
@@ -415,18 +348,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system)
             {
                 this.system = system;
-            }
-
-            public bool loop
-            {
-                get { return system.looping; }
-                set { system.looping = value; }
-            }
-
-            public float duration
-            {
-                get { return system.durationSeconds; }
-                set { system.durationSeconds = value; }
             }
         }
 

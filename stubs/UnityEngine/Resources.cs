@@ -62,8 +62,6 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
 
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load<T>(path) }; }
-
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { readyFrame = Time.frameCount + 1 }; }
 
         internal static Type FindType(string name)

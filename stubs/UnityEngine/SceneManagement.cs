@@ -63,10 +63,6 @@ namespace UnityEngine.SceneManagement
             scenes.Add(activeScene);
         }
 
-        public static int sceneCount { get { return scenes.Count; } }
-
-        public static Scene GetActiveScene() { return activeScene; }
-
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded)
@@ -76,8 +72,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetSceneByName(string name) { return scenes.LastOrDefault(s => s.name == name); }
-
-        public static Scene GetSceneAt(int index) { return scenes[index]; }
 
         public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) { Load(name, mode); }
 
@@ -140,13 +134,5 @@ namespace UnityEngine.SceneManagement
         }
 
         public static bool UnloadScene(string name) { return Unload(GetSceneByName(name)); }
-
-        public static bool UnloadScene(Scene scene) { return Unload(scene); }
-
-        public static AsyncOperation UnloadSceneAsync(string name)
-        {
-            Unload(GetSceneByName(name));
-            return new AsyncOperation();
-        }
     }
 }

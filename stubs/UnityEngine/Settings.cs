@@ -210,12 +210,6 @@ namespace UnityEngine
             return Values.ContainsKey(key);
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             System.IO.File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(Values));
@@ -227,22 +221,13 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode
-    {
-        None = 0,
-        Locked = 1,
-        Confined = 2
-    }
-
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
 
         internal static void Reset()
         {
             visible = true;
-            lockState = CursorLockMode.None;
         }
     }
 }

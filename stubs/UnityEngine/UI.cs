@@ -36,40 +36,20 @@ namespace UnityEngine.UI
         {
             crossFadeColor = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, crossFadeColor.a);
         }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            Color current = crossFadeColor;
-            crossFadeColor = new Color(current.r, current.g, current.b, alpha);
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = string.Empty;
-        [SerializeField] private int m_FontSize = 14;
 
         public virtual string text
         {
             get { return m_Text; }
             set { m_Text = value ?? string.Empty; }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
         }
     }
 
@@ -568,7 +548,6 @@ namespace UnityEngine.UI
         {
             LeftToRight,
             RightToLeft,
-            BottomToTop,
             TopToBottom
         }
 
@@ -584,53 +563,11 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public Direction direction
-        {
-            get { return m_Direction; }
-            set { m_Direction = value; }
-        }
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value);
-            }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value);
-            }
-        }
-
         // Clamped to minValue..maxValue (rounded with wholeNumbers); onValueChanged fires when it changes.
         public virtual float value
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
             set { Set(value); }
-        }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
 
         public SliderEvent onValueChanged
@@ -652,11 +589,6 @@ namespace UnityEngine.UI
         private float stepSize
         {
             get { return m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f; }
-        }
-
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
         }
 
         protected override void OnEnable()
@@ -764,7 +696,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private bool m_Horizontal = true;
-        [SerializeField] private bool m_Vertical = true;
         private Vector2 m_NormalizedPosition;
 
         public RectTransform content
@@ -779,35 +710,10 @@ namespace UnityEngine.UI
             set { m_Horizontal = value; }
         }
 
-        public bool vertical
-        {
-            get { return m_Vertical; }
-            set { m_Vertical = value; }
-        }
-
-        public Vector2 velocity { get; set; }
-
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set { m_NormalizedPosition = value; }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { m_NormalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        }
-
         public float verticalNormalizedPosition
         {
             get { return m_NormalizedPosition.y; }
             set { m_NormalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-        }
-
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
         }
     }
 
@@ -815,8 +721,6 @@ namespace UnityEngine.UI
     // (screen-space overlay: world units are pixels), holds the pointer; later in the hierarchy is on top.
     public class GraphicRaycaster : BaseRaycaster
     {
-        public bool ignoreReversedGraphics = true;
-
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             Graphic[] graphics = GetComponentsInChildren<Graphic>();
@@ -838,8 +742,7 @@ namespace UnityEngine.UI
                         module = this,
                         distance = 0f,
                         index = resultAppendList.Count,
-                        depth = i,
-                        screenPosition = eventData.position
+                        depth = i
                     });
                 }
             }
