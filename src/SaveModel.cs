@@ -98,32 +98,16 @@ public class SaveModel : Singleton<SaveModel>
 
     private void WriteFile(List<string> saved)
     {
-        string tempPath = SavePath + ".tmp";
-        using (FileStream stream = File.Create(tempPath))
-        using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
+        Dictionary<string, Dictionary<string, SaveDict>> file = new Dictionary<string, Dictionary<string, SaveDict>>
         {
-            writer.WriteStartObject();
-            WriteSection(writer, SYSTEM_SECTION, systemDicts);
-            WriteSection(writer, USER_SECTION, userDicts);
-            writer.WriteEndObject();
-        }
-        File.Move(tempPath, SavePath, true);
+            { SYSTEM_SECTION, systemDicts },
+            { USER_SECTION, userDicts },
+        };
+        File.WriteAllText(SavePath, JsonSerializer.Serialize(file, SaveDict.jsonOptions));
         foreach (string line in saved)
         {
             Debug.Log(line);
         }
-    }
-
-    private static void WriteSection(Utf8JsonWriter writer, string section, Dictionary<string, SaveDict> dicts)
-    {
-        writer.WritePropertyName(section);
-        writer.WriteStartObject();
-        foreach (KeyValuePair<string, SaveDict> pair in dicts)
-        {
-            writer.WritePropertyName(pair.Key);
-            pair.Value.WriteJson(writer);
-        }
-        writer.WriteEndObject();
     }
 
     private void Load()
@@ -132,24 +116,10 @@ public class SaveModel : Singleton<SaveModel>
         userDicts = new Dictionary<string, SaveDict>();
         if (File.Exists(SavePath))
         {
-            try
-            {
-                using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(SavePath)))
-                {
-                    ReadSection(document.RootElement, SYSTEM_SECTION, systemDicts);
-                    ReadSection(document.RootElement, USER_SECTION, userDicts);
-                }
-            }
-            catch (JsonException exception)
-            {
-                Debug.LogWarning("Save file " + SavePath + " unreadable, defaults apply: " + exception.Message);
-                systemDicts.Clear();
-                userDicts.Clear();
-            }
-            catch (IOException exception)
-            {
-                Debug.LogWarning("Save file " + SavePath + " unreadable, defaults apply: " + exception.Message);
-            }
+            Dictionary<string, Dictionary<string, SaveDict>> file =
+                JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, SaveDict>>>(File.ReadAllText(SavePath), SaveDict.jsonOptions);
+            systemDicts = file[SYSTEM_SECTION];
+            userDicts = file[USER_SECTION];
         }
         else
         {
@@ -158,13 +128,11 @@ public class SaveModel : Singleton<SaveModel>
 
         foreach (ISavableSystem savable in SavablesSystem())
         {
-            SaveDict saveDict = Section(systemDicts, savable.GetType().Name, "system");
-            savable.LoadSaveDictSystem(saveDict);
+            savable.LoadSaveDictSystem(Section(systemDicts, savable.GetType().Name, "system"));
         }
         foreach (ISavableUser savable in SavablesUser())
         {
-            SaveDict saveDict = Section(userDicts, savable.GetType().Name, "user");
-            savable.LoadSaveDictUser(saveDict);
+            savable.LoadSaveDictUser(Section(userDicts, savable.GetType().Name, "user"));
         }
     }
 
@@ -177,18 +145,5 @@ public class SaveModel : Singleton<SaveModel>
             return saveDict;
         }
         return new SaveDict();
-    }
-
-    private static void ReadSection(JsonElement root, string section, Dictionary<string, SaveDict> dicts)
-    {
-        JsonElement element;
-        if (root.ValueKind != JsonValueKind.Object || !root.TryGetProperty(section, out element) || element.ValueKind != JsonValueKind.Object)
-        {
-            return;
-        }
-        foreach (JsonProperty property in element.EnumerateObject())
-        {
-            dicts[property.Name] = SaveDict.ReadJson(property.Value);
-        }
     }
 }
