@@ -44,6 +44,8 @@ public static class BootScene
         canvasObject.SetActive(true);
         eventSystemObject.SetActive(true);
         systems.SetActive(true);
+        foreach (LevelNames level in System.Enum.GetValues(typeof(LevelNames)))
+            LevelScene.Add(level);
         return systems;
     }
 

@@ -71,7 +71,6 @@ public class AudioSteamTests
         Assert.Contains(music.menuMusicPlayer.clip, music.menuTracks);
         Assert.False(music.levelMusicPlayer.isPlaying);
 
-        LevelScene.Add(LevelNames.Stonehenge);
         game.EnterLevel(LevelNames.Stonehenge);
         Assert.True(Host.RunUntil(() => music.levelMusicPlayer.volume > 0.3f));
         Assert.Equal(1f, music.levelMusicPlayer.volume + music.menuMusicPlayer.volume, 3);

@@ -31,4 +31,11 @@ public static class Boot
         Input.Press(key);
         Host.Run(seconds);
     }
+
+    /// <summary>Puts a round's piece at its target moved by the offset and turned by the spin (degrees about y).</summary>
+    public static void Place(RoundInstance round, Vector3 offset, float spin = 0f)
+    {
+        round.activePushedObject.transform.position = round.targetPosition.position + offset;
+        round.activePushedObject.transform.rotation = Quaternion.Euler(0f, spin, 0f) * round.targetPosition.rotation;
+    }
 }

@@ -14,7 +14,6 @@ public class CharacterTests
     static RoundInstance PlayFirstRound(Action<RoundInstance> dress = null)
     {
         Boot.Start();
-        LevelScene.Add(LevelNames.Stonehenge);
         Game.EnterLevel(LevelNames.Stonehenge);
         Assert.True(Host.RunUntil(() => Object.FindObjectOfType<LevelDefinition>() != null));
         RoundInstance round = Object.FindObjectOfType<LevelDefinition>().roundInstances[0];
@@ -234,7 +233,7 @@ public class CharacterTests
         Assert.True((camera.transform.position - piece.position - offset).magnitude < 0.05f);
         Assert.Equal(GameCameraMode.InRoundMain, camera.cameraStateMachine.State);
 
-        LevelScene.Place(round, new Vector3(1f, 0f, 1f));
+        Boot.Place(round, new Vector3(1f, 0f, 1f));
         Host.Run(0.2f);
         Assert.Equal(GameCameraMode.InRoundNearTarget, camera.cameraStateMachine.State);
         Assert.NotNull(Object.FindObjectOfType<PushedLockTutorial>());

@@ -31,7 +31,6 @@ public class PlayTests
     // Enters the level as level detail's buttons do and runs until the ready-up menus wait for the players.
     static void Enter(LevelNames level, bool practice = false)
     {
-        LevelScene.Add(level);
         Game.EnterLevel(level, practice);
         Assert.True(Host.RunUntil(() => Game.GetPresentState() == GameState.StartGame && !Menus.activeBackground.gameObject.activeSelf));
     }
@@ -66,7 +65,7 @@ public class PlayTests
         Assert.True(Host.RunUntil(() => AllIn(RoundState.InRound)));
         RoundController[] controllers = Controllers();
         for (int i = 0; i < controllers.Length; i++)
-            LevelScene.Place(controllers[i].currentRound, offsets[i]);
+            Boot.Place(controllers[i].currentRound, offsets[i]);
         Hold(1.2f, pads);
         Assert.True(Host.RunUntil(() => Menus.ScoreboardActive()));
         Host.Run(1.5f);
@@ -124,13 +123,12 @@ public class PlayTests
         };
         foreach (var kind in expected)
         {
-            LevelScene.Add(kind.Key);
             SceneManager.LoadScene(kind.Key + "Content", LoadSceneMode.Additive);
             RoundInstance round = Object.FindObjectsOfType<LevelDefinition>().Last().roundInstances[0];
             var placings = new[] { (Vector3.zero, 0f), (Vector3.right, 0f), (20f * Vector3.forward, 0f), (Vector3.zero, 90f), (Vector3.zero, 180f) };
             for (int i = 0; i < placings.Length; i++)
             {
-                LevelScene.Place(round, placings[i].Item1, placings[i].Item2);
+                Boot.Place(round, placings[i].Item1, placings[i].Item2);
                 Assert.Equal(kind.Value[i], round.ScoreRound(), 1);
             }
         }

@@ -5,21 +5,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-// A level's content scene as Unity's build would hold it, for the objects that GameController's loading looks for: a LevelDefinition
-// (its customization group, a god for the round scores, ten rounds of the level's RoundInstance kind, each with its pushed piece,
-// target and a Pusher) and a GameCamera. Pieces start 8 m from their targets. Call after Boot.Start (Host.Reset forgets scenes).
+// Stand-in for the level scenes that Unity's build would hold and this repo doesn't: a level's content scene with the objects that
+// GameController's loading looks for: a LevelDefinition (its customization group, a god for the round scores, ten rounds of the
+// level's RoundInstance kind, each with its pushed piece, target and a Pusher) and a GameCamera. Pieces start 8 m from their targets.
+// BootScene.Build registers one for every level, so the start and the tests play levels the same way.
 public static class LevelScene
 {
     public static void Add(LevelNames level)
     {
         SceneManager.AddScene(level + "Content", () => Build(level));
-    }
-
-    /// <summary>Puts a round's piece at its target moved by the offset and turned by the spin (degrees about y).</summary>
-    public static void Place(RoundInstance round, Vector3 offset, float spin = 0f)
-    {
-        round.activePushedObject.transform.position = round.targetPosition.position + offset;
-        round.activePushedObject.transform.rotation = Quaternion.Euler(0f, spin, 0f) * round.targetPosition.rotation;
     }
 
     static void Build(LevelNames level)
