@@ -30,7 +30,7 @@ public static class Program
             string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             float seconds = 0f;
             if (words.Length == 3 && words[0] == "pad" && int.TryParse(words[1], out int pad)
-                && Enum.TryParse(words[2], true, out InputControlType control) && control != InputControlType.None)
+                && Enum.TryParse(words[2], true, out InputControlType control))
                 TapPad(pad, control);
             else if (words.Length > 0 && words.Length <= 2 && Enum.TryParse(words[0], true, out KeyCode key)
                 && (words.Length == 1 || float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)))

@@ -79,6 +79,19 @@ public class SetupTests
         Tap(pad.Action1);
     }
 
+    // Picks mega co-op, where this many pads join, named A, B, C...
+    static List<InputDevice> JoinMegaPads(int count)
+    {
+        StartAndPick(3);
+        List<InputDevice> pads = new List<InputDevice>();
+        for (int i = 0; i < count; i++)
+        {
+            pads.Add(NewPad());
+            JoinMega(pads[i], ((char)('A' + i)).ToString());
+        }
+        return pads;
+    }
+
     [Fact]
     public void VersusPlayersJoinByKeyboardAndPadWithTypedNamesAndAreRemoved()
     {
@@ -252,13 +265,7 @@ public class SetupTests
     [Fact]
     public void ATeamTakesFourAndThePlayerMovesOnToTheNextWithRoomAndBackKeepsThePlayers()
     {
-        StartAndPick(3);
-        List<InputDevice> pads = new List<InputDevice>();
-        for (int i = 0; i < 6; i++)
-        {
-            pads.Add(NewPad());
-            JoinMega(pads[i], ((char)('A' + i)).ToString());
-        }
+        List<InputDevice> pads = JoinMegaPads(6);
         Tap(pads[0].Action1, 0.5f);
         MegaTeamSetupMenu teams = Menu<MegaTeamSetupMenu>();
         Assert.Equal(new[] { 3, 3, 0, 0 }, Enumerable.Range(0, 4).Select(teams.GetTeamCount));
@@ -281,13 +288,7 @@ public class SetupTests
     [Fact]
     public void APlayerPastTheTwelfthWhoLeavesIsRemoved()
     {
-        StartAndPick(3);
-        List<InputDevice> pads = new List<InputDevice>();
-        for (int i = 0; i < 13; i++)
-        {
-            pads.Add(NewPad());
-            JoinMega(pads[i], ((char)('A' + i)).ToString());
-        }
+        List<InputDevice> pads = JoinMegaPads(13);
         Assert.Equal(13, Names.Length);
         Tap(pads[12].Action2);
         Tap(pads[12].Action2);
