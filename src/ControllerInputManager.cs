@@ -88,6 +88,8 @@ public class ControllerInputManager : Singleton<ControllerInputManager>
 					continue;
 				}
 
+				nextControllerID = 1;
+				while (playerControllerPairs.ContainsKey((ControllerID)nextControllerID)) nextControllerID++;
 				ControllerID controllerID = (ControllerID)nextControllerID;
 				nextControllerID++;
 

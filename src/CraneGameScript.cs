@@ -40,6 +40,8 @@ public class CraneGameScript : MonoBehaviour {
 	}
 
 	void OnDisable() {
+		doingCraneDip = false;
+		dist = 0.0f;
 		if(servoSound != null) {
 			Destroy(servoSound.gameObject);
 		}

@@ -266,7 +266,7 @@ public class EndGameMenu : FullScreenMenu
 					continueButton.navigation = currNav;
 				}
 					
-				List<LevelHighScore> listscores = thisLevel == null? new List<LevelHighScore>() : MultiplayerController.instance.isCooperativeMode? thisLevel.coopHighScores : thisLevel.highScores;
+				List<LevelHighScore> listscores = thisLevel == null? new List<LevelHighScore>() : myIsCoop? thisLevel.coopHighScores : thisLevel.highScores;
 				
 				if (listscores.Count <= 0)
 				{

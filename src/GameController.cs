@@ -327,7 +327,7 @@ public class GameController : Singleton<GameController>
                 yield return null;
 
                 SceneManager.MergeScenes(lastLoaded, SceneManager.GetSceneByName(levelName.ToString() + "Lighting"));
-                percent += portionPercent / Mathf.Max(1, Singleton<MultiplayerController>.instance.GetRegisteredPlayerCount());
+                percent += portionPercent / Mathf.Max(1, Singleton<MultiplayerController>.instance.teams.Count);
                 Singleton<MenuSystem>.instance.loadingScreenComponenet.SetLoadingBarProgress(percent);
                 yield return null;
             }
@@ -758,7 +758,7 @@ public class GameController : Singleton<GameController>
             }
             playerRoundControllers.Add(i, roundController);
 
-            percent = 0.96f + (i * 0.4f);
+            percent = 0.96f + (i * 0.01f);
             Singleton<MenuSystem>.instance.loadingScreenComponenet.SetLoadingBarProgress(percent);
             yield return null;
         }

@@ -566,7 +566,9 @@ public class GreatWallRobot : MonoBehaviour {
                 ps.Stop();
             }
             
-            movementSound.volume = 0;
+            if (movementSound != null) {
+                movementSound.volume = 0;
+            }
         } else if (touchedTerrainCountsLastFrame == 0 && touchedTerrainCounts > 0) {
             stateLastFrame = 0;
         }

@@ -49,7 +49,7 @@ public class GreatWallTargetRotationMatcher : MonoBehaviour {
         var lastFrame = start;
         var target = ninetyMeasure;
         while (timer < rotationTime) {
-            var eulies = Mathf.Lerp(start, target, timer/rotationTime);
+            var eulies = Mathf.LerpAngle(start, target, timer/rotationTime);
             var delta = eulies-lastFrame;
             lastFrame = eulies;
             transform.RotateAround(init, Vector3.up, delta);
@@ -68,7 +68,7 @@ public class GreatWallTargetRotationMatcher : MonoBehaviour {
         var lastFrame = start;
         var target = zeroMeasure;
         while (timer < rotationTime) {
-            var eulies = Mathf.Lerp(start, target, timer/rotationTime);
+            var eulies = Mathf.LerpAngle(start, target, timer/rotationTime);
             var delta = eulies-lastFrame;
             lastFrame = eulies;
             transform.RotateAround(init, Vector3.up, delta);

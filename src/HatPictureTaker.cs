@@ -27,6 +27,8 @@ public class HatPictureTaker : MonoBehaviour
     {
         yield return null;
         Application.CaptureScreenshot(hats[listPos-1].ToString() + ".png");
+        if(listPos >= hats.Count)
+            yield break;
 
         HatID hat = hats[listPos];
         listPos++;

@@ -37,7 +37,7 @@ public class InstanceController : MonoBehaviour
             retInstance = instance.allInstances[instanceType];
         }
 
-        if (retInstance == null)
+        if (retInstance as UnityEngine.Object == null)
         {
             retInstance = FindObjectOfType(instanceType);
             instance.allInstances[instanceType] = retInstance;

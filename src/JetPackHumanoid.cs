@@ -71,11 +71,15 @@ public class JetPackHumanoid : HumanoidPusher {
 			if (flamePS1.isPlaying && moveForce.sqrMagnitude <= 0) {
 				flamePS1.Stop();
 				flamePS2.Stop();
-				jetSound.volume = 0.15f;
+				if (jetSound != null) {
+					jetSound.volume = 0.15f;
+				}
 			} else if (!flamePS1.isPlaying && moveForce.sqrMagnitude > 0) {
 				flamePS1.Play();
 				flamePS2.Play();
-				jetSound.volume = 0.45f;
+				if (jetSound != null) {
+					jetSound.volume = 0.45f;
+				}
 			}
 		} else {
 			var inputDevice = GetInput();

@@ -74,7 +74,7 @@ public class LevelDefinition : MonoBehaviour
     {
         if (levelTerrain != null)
         {
-            levelTerrain.drawTreesAndFoliage = false;
+            levelTerrain.drawTreesAndFoliage = showDetails;
         }
 
         if (terrainDetailsParent != null)

@@ -47,7 +47,7 @@ public class MegaTeamSetupMenu : FullScreenMenu
 
             for (int tries = 0; tries < teamGroups.Count; tries++)
             {
-                int teamIndex = (next + tries) % teamCount;
+                int teamIndex = tries < teamCount ? (next + tries) % teamCount : tries;
                 if (GetTeamCount(teamIndex) < teamGroups[teamIndex].fullCount)
                 {
                     playerTeams[playerID] = teamIndex;

@@ -426,6 +426,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		{
 			menu.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 			menu.GetComponent<RectTransform>().SetAsLastSibling();
+			menu.transform.localPosition = Vector3.zero;
 			HighlightAnyButton(menu);
 			menu.hasControl = true;
 		}
@@ -508,7 +509,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		}
 		else
 		{
-			menuToCreate = new GameObject("dummy " + menu + " menu");
+			menuToCreate = new GameObject("dummy " + menu + " menu", typeof(RectTransform));
 			menuToCreate.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 			return menuToCreate.AddComponent<FullScreenMenu>();
 		}
@@ -558,6 +559,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		{
 			GameObject menuToLoad = Instantiate(Resources.Load("Menus/confirmationPrefab")) as GameObject;
 			potentialMenu = menuToLoad.GetComponent<ConfirmationPopUp>();
+			activePopUps[PopUpMenus.confirmation] = (PopUpMenu)potentialMenu;
 		}
 		
 		
@@ -570,6 +572,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		
 		potentialMenu.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 		potentialMenu.GetComponent<RectTransform>().SetAsLastSibling();
+		potentialMenu.transform.localPosition = Vector3.zero;
 		
 		HighlightAnyButton(potentialMenu);
 		
@@ -652,6 +655,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		{
 			GameObject menuToLoad = Instantiate(Resources.Load("Menus/textEntryPrefab")) as GameObject;
 			potentialMenu = menuToLoad.GetComponent<TextEntryPopUp>();
+			activePopUps[PopUpMenus.textEntry] = (PopUpMenu)potentialMenu;
 		}
 		
 		
@@ -664,6 +668,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		
 		potentialMenu.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 		potentialMenu.GetComponent<RectTransform>().SetAsLastSibling();
+		potentialMenu.transform.localPosition = Vector3.zero;
 		
 		HighlightAnyButton(potentialMenu);
 		
@@ -701,6 +706,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		{
 			GameObject menuToLoad = Instantiate(Resources.Load("Menus/genericTextEntryPrefab")) as GameObject;
 			potentialMenu = menuToLoad.GetComponent<GenericTextEntryPopUp>();
+			activePopUps[PopUpMenus.genericTextEntry] = (PopUpMenu)potentialMenu;
 		}
 		
 		
@@ -713,6 +719,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		
 		potentialMenu.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 		potentialMenu.GetComponent<RectTransform>().SetAsLastSibling();
+		potentialMenu.transform.localPosition = Vector3.zero;
 		
 		HighlightAnyButton(potentialMenu);
 		
@@ -825,7 +832,7 @@ public class MenuSystem : Singleton<MenuSystem>
 	public void AbsolutelyClearScoreboard()
 	{
 		if(activeScoreboardMenu != null)
-			Destroy(activeScoreboardMenu);
+			Destroy(activeScoreboardMenu.gameObject);
 	}
 	
 	

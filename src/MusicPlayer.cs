@@ -25,7 +25,7 @@ public class MusicPlayer : MonoBehaviour
 	public void SwitchToLevelMusic(AudioClip[] levelTracks)
 	{
 		this.levelTracks = levelTracks;
-		this.StartCoroutine(this.FadeToLevelMusic());
+		this.StartCoroutine("FadeToLevelMusic");
 	}
 	
 	private IEnumerator FadeToLevelMusic()
@@ -37,6 +37,7 @@ public class MusicPlayer : MonoBehaviour
 
 		this.StopCoroutine("LoopMenuPlaylist");
 		this.StopCoroutine("LoopLevelPlaylist");
+		this.StopCoroutine("FadeToMenuMusic");
 
 		float fadeTime = 0.75f;
 		float timer = 0.0f;
@@ -67,7 +68,7 @@ public class MusicPlayer : MonoBehaviour
 
 	public void SwitchToMenuMusic()
 	{
-		this.StartCoroutine(this.FadeToMenuMusic());
+		this.StartCoroutine("FadeToMenuMusic");
 	}
 	
 	private IEnumerator FadeToMenuMusic()
@@ -79,6 +80,7 @@ public class MusicPlayer : MonoBehaviour
 
 		this.StopCoroutine("LoopLevelPlaylist");
 		this.StopCoroutine("LoopMenuPlaylist");
+		this.StopCoroutine("FadeToLevelMusic");
 
 		float fadeTime = 0.75f;
 		float timer = 0.0f;

@@ -96,6 +96,7 @@ public class OptionsMenu : FullScreenMenu
 
 
         //update apply button
+        resolutionDirty = fullscreenDirty = qualityDirty = false;
         UpdateApplyButton();
     }
 

@@ -221,7 +221,8 @@ public class OptionsModel : Singleton<OptionsModel>, ISavableSystem {
         Resolution[] resolutions = Screen.resolutions;
         for(int i = 0; i < resolutions.Length; i++) {
             if(resolutions[i].width == currentResolution.width &&
-                resolutions[i].height == currentResolution.height) {
+                resolutions[i].height == currentResolution.height &&
+                (i+1 == resolutions.Length || resolutions[i+1].width != currentResolution.width || resolutions[i+1].height != currentResolution.height)) {
                 if(i+1 < resolutions.Length) {
                     return resolutions[i+1];
                 } else {
@@ -235,7 +236,8 @@ public class OptionsModel : Singleton<OptionsModel>, ISavableSystem {
         Resolution[] resolutions = Screen.resolutions;
         for(int i = resolutions.Length-1; i >= 0; i--) {
             if(resolutions[i].width == currentResolution.width &&
-                resolutions[i].height == currentResolution.height) {
+                resolutions[i].height == currentResolution.height &&
+                (i == 0 || resolutions[i-1].width != currentResolution.width || resolutions[i-1].height != currentResolution.height)) {
                 if(i-1 >= 0) {
                     return resolutions[i-1];
                 } else {

@@ -189,6 +189,7 @@ public class RoundController : MonoBehaviour
 		if (roundTimer <= 0) {
 			playerUI.UpdateTimer(roundTime, 0);
             roundStateMachine.ChangeState(RoundState.EndRound);
+			return;
 		}
 
 		if (Singleton<MultiplayerController>.instance.isCooperativeMode) {

@@ -116,10 +116,17 @@ public class SaveModel : Singleton<SaveModel>
         userDicts = new Dictionary<string, SaveDict>();
         if (File.Exists(SavePath))
         {
-            Dictionary<string, Dictionary<string, SaveDict>> file =
-                JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, SaveDict>>>(File.ReadAllText(SavePath), SaveDict.jsonOptions);
-            systemDicts = file[SYSTEM_SECTION];
-            userDicts = file[USER_SECTION];
+            Dictionary<string, Dictionary<string, SaveDict>> file = null;
+            try
+            {
+                file = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, SaveDict>>>(File.ReadAllText(SavePath), SaveDict.jsonOptions);
+            }
+            catch (JsonException e)
+            {
+                Debug.Log("Unreadable save at " + SavePath + ", defaults apply: " + e.Message);
+            }
+            systemDicts = file?.GetValueOrDefault(SYSTEM_SECTION) ?? systemDicts;
+            userDicts = file?.GetValueOrDefault(USER_SECTION) ?? userDicts;
         }
         else
         {

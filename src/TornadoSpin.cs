@@ -25,7 +25,7 @@ public class TornadoSpin : MonoBehaviour {
 		if(timer > movementTime) {
 			timer = -10;
 			myPS.Stop();
-		} else if(timer < 0) {
+		} else if(timer < 0 && timer > -Time.deltaTime) {
 			timer = 0;
 			float ct = 0;
 			Vector3 displace = Mathf.Lerp (minRadius, maxRadius, ct) * thisforward;

@@ -74,6 +74,10 @@ public class AudioSteamTests
         game.EnterLevel(LevelNames.Stonehenge);
         Assert.True(Host.RunUntil(() => music.levelMusicPlayer.volume > 0.3f));
         Assert.Equal(1f, music.levelMusicPlayer.volume + music.menuMusicPlayer.volume, 3);
+        // Back to the menu and into the level again before the fade ends: the level's music is the one that stays.
+        music.SwitchToMenuMusic();
+        Host.Run(0.2f);
+        music.SwitchToLevelMusic(Object.FindObjectOfType<LevelDefinition>().levelTracks);
         Host.Run(1f);
         AudioClip levelTrack = Object.FindObjectOfType<LevelDefinition>().levelTracks[0];
         Assert.Same(levelTrack, music.levelMusicPlayer.clip);

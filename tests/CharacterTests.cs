@@ -238,4 +238,18 @@ public class CharacterTests
         Assert.Equal(GameCameraMode.InRoundNearTarget, camera.cameraStateMachine.State);
         Assert.NotNull(Object.FindObjectOfType<PushedLockTutorial>());
     }
+
+    // A Great Wall target just short of a full turn turns the short way to its wall's heading.
+    [Fact]
+    public void TheGreatWallsTargetTurnsTheShortWayToItsWallsHeading()
+    {
+        Boot.Start();
+        GameObject target = new GameObject("Target");
+        target.transform.rotation = Quaternion.Euler(0f, 350f, 0f);
+        target.AddComponent<GreatWallTargetRotationMatcher>().matchee = new GameObject("Wall").transform;
+        Host.Run(0.4f);
+        Assert.InRange(Vector3.Angle(target.transform.forward, Vector3.forward), 0f, 10f);
+        Host.Run(0.6f);
+        Assert.InRange(Vector3.Angle(target.transform.forward, Vector3.forward), 0f, 0.5f);
+    }
 }

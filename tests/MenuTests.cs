@@ -46,6 +46,13 @@ public class MenuTests
         Assert.True(options.hasControl);
         Boot.Press(KeyCode.Escape);
         AssertMainMenuHasControl();
+
+        // A menu that has no view yet opens as an empty screen, and back leaves it.
+        Singleton<MenuSystem>.instance.SwitchToMenu(FullScreenMenus.keyBindings);
+        Host.Run(0.5f);
+        Assert.True(Shown(FullScreenMenus.keyBindings).hasControl);
+        Boot.Press(KeyCode.Escape);
+        AssertMainMenuHasControl();
     }
 
     // Escape on the main menu asks to quit: back on the question cancels it, yes saves and ends the loop.
@@ -57,12 +64,15 @@ public class MenuTests
         Boot.Press(KeyCode.Escape);
         Assert.Contains("Confirmation: Quit Game? (Quit / Cancel)", Debug.lines);
         Assert.False(Shown(FullScreenMenus.main).hasControl);
+        ConfirmationPopUp question = Object.FindObjectOfType<ConfirmationPopUp>();
 
         Boot.Press(KeyCode.Escape);
         Assert.False(Host.quitRequested);
         AssertMainMenuHasControl();
 
+        // The question is kept from the first time and asked again.
         Boot.Press(KeyCode.Escape);
+        Assert.True(question.hasControl);
         Debug.lines.Clear();
         Boot.Press(KeyCode.Return);
         Assert.True(Host.quitRequested);

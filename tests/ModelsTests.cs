@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
@@ -59,6 +60,33 @@ public class ModelsTests
             Assert.Empty(info.coopMutatorHighScores);
         }
         Assert.Equal(Enum.GetValues(typeof(LevelNames)).Length, Singleton<LevelModel>.instance.GetOrderedLevelList().Count);
+
+        // A save cut short by an interrupted write, or without its user part, starts with the defaults too.
+        foreach (string damaged in new[] { "{\"system\": {\"OptionsModel\": {\"values\": {", "{\"system\": {}}" })
+        {
+            string saveFolder = Boot.NewSaveFolder();
+            File.WriteAllText(Path.Combine(saveFolder, "SaveData.json"), damaged);
+            Boot.Start(saveFolder);
+            Assert.Equal(0.7f, Singleton<OptionsModel>.instance.masterVolume);
+            Assert.Equal("PLAYER", Singleton<MultiplayerController>.instance.singlePlayerName);
+        }
+    }
+
+    // A singleton destroyed while the boot scene lives is not handed out again; the end game shows its scores without it.
+    [Fact]
+    public void ADestroyedSingletonIsLookedUpAgain()
+    {
+        Boot.Start();
+        UnityEngine.Object.Destroy(Singleton<MultiplayerController>.instance);
+        Host.Frame();
+        Assert.Null(Singleton<MultiplayerController>.instance);
+
+        MenuSystem menus = Singleton<MenuSystem>.instance;
+        menus.SwitchToMenu(FullScreenMenus.endgame);
+        EndGameMenu endGame = (EndGameMenu)menus.GetFullScreenMenu(FullScreenMenus.endgame);
+        endGame.Initialize(LevelNames.Stonehenge, new List<EndGameMenu.FinalScorePairing> { new EndGameMenu.FinalScorePairing("ZED", 900, -1) }, 0, 0);
+        Host.Run(1f);
+        Assert.Equal("...", endGame.topScoreNameText.text);
     }
 
     [Fact]

@@ -68,6 +68,10 @@ public class OptionsTests
         Assert.Equal("2560 x 1440", options.resolutionButtonText.text);
         Assert.Equal("Best", options.qualityButtonText.text);
         Assert.False(options.fullscreenCheckMark.activeSelf);
+
+        // The display lists each size at two refresh rates: back one step is the next size down.
+        Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.LeftArrow);
+        Assert.Equal("1920 x 1080", options.resolutionButtonText.text);
     }
 
     // Stepping back to the current preset leaves nothing pending; apply then sets nothing.
@@ -81,6 +85,12 @@ public class OptionsTests
         Assert.Equal("Apply Settings", options.applyButtonText.text);
         Keys(KeyCode.LeftArrow, KeyCode.DownArrow);
         Assert.Equal("Current Settings Applied", options.applyButtonText.text);
+
+        // A change left without applying is dropped: the screen opened again has nothing pending.
+        Keys(KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.Escape);
+        Open(4);
+        Assert.Equal("Current Settings Applied", options.applyButtonText.text);
+        Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow);
 
         Debug.lines.Clear();
         Boot.Press(KeyCode.Return);

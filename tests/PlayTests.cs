@@ -212,6 +212,14 @@ public class PlayTests
         Assert.True(AllIn(RoundState.EndRound));
         Assert.True(Host.RunUntil(() => Menus.ScoreboardActive()));
         Assert.Equal("BOB & AMY", Rows().Single().playerName.text.text);
+
+        // The next round runs out of time with nobody holding: its pushers stay locked.
+        Object.FindObjectOfType<LevelDefinition>().roundInstances[1].roundTime = 1f;
+        Host.Run(1f);
+        Boot.Press(KeyCode.Return);
+        Assert.True(Host.RunUntil(() => AllIn(RoundState.InRound)));
+        Assert.True(Host.RunUntil(() => AllIn(RoundState.EndRound), 1.5f));
+        Assert.All(Controllers()[0].currentRound.inputComponents, input => Assert.False(input.enabled));
     }
 
     [Fact]
@@ -274,6 +282,7 @@ public class PlayTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(Object.FindObjectOfType<LevelDefinition>());
         Assert.Equal(0, Players.GetRegisteredPlayerCount());
+        Assert.Empty(Menus.mainCanvas.GetComponentsInChildren<ScoreboardRow>(true));
     }
 
     [Fact]

@@ -137,6 +137,7 @@ public class SetupTests
         StartAndPick(1);
         Boot.Press(KeyCode.Return);
         Boot.Press(KeyCode.Return);
+        TextEntryPopUp entry = Menu<TextEntryPopUp>();
         Boot.Press(KeyCode.Escape);
         Assert.Empty(Pairs);
         Assert.NotNull(Menu<MultiplayerMenu>());
@@ -146,7 +147,7 @@ public class SetupTests
         Boot.Press(KeyCode.Return);
         Tap(pad.Action1, 0.5f);
         Tap(pad.Action1);
-        Assert.NotNull(Menu<TextEntryPopUp>());
+        Assert.Same(entry, Menu<TextEntryPopUp>());
         Type("ABCDEFGHIJKLMN");
         Tap(pad.Action1, 0.5f);
         Assert.Equal(new[] { "ABCDEFGHIJKL" }, Names);
@@ -156,12 +157,31 @@ public class SetupTests
         Boot.Press(KeyCode.Return);
         Type("ABCDEFGHIJKL");
         Boot.Press(KeyCode.Return);
-        TextEntryPopUp entry = Menu<TextEntryPopUp>();
-        Assert.NotNull(entry);
+        Assert.Same(entry, Menu<TextEntryPopUp>());
         Type("<<Z");
         Boot.Press(KeyCode.Return);
         Assert.Equal(new[] { "ABCDEFGHIJKL", "ABCDEFGHIJZ" }, Names);
-        Assert.False(entry);
+        Assert.False(entry.hasControl);
+    }
+
+    // A controller let go of before a later one frees its number for the next pad that answers.
+    [Fact]
+    public void ACancelledControllersNumberGoesToTheNextPad()
+    {
+        StartAndPick(1);
+        Boot.Press(KeyCode.Return);
+        Boot.Press(KeyCode.Return);
+        ControllerInputManager controllers = Singleton<ControllerInputManager>.instance;
+        List<ControllerID> found = new List<ControllerID>();
+        foreach (InputDevice pad in new[] { NewPad(), NewPad(), NewPad() })
+        {
+            pad.Action1.SetState(true);
+            Host.Frame();
+            found.Add(controllers.LookForController());
+            if (found.Count == 2)
+                controllers.CancelFoundController(ControllerID.P1);
+        }
+        Assert.Equal(new[] { ControllerID.P1, ControllerID.P2, ControllerID.P1 }, found);
     }
 
     [Fact]
@@ -269,6 +289,14 @@ public class SetupTests
         Tap(pads[0].Action1, 0.5f);
         MegaTeamSetupMenu teams = Menu<MegaTeamSetupMenu>();
         Assert.Equal(new[] { 3, 3, 0, 0 }, Enumerable.Range(0, 4).Select(teams.GetTeamCount));
+
+        // A second team with room for one leaves the rest to the first and then the next groups with room.
+        teams.teamGroups[1].fullCount = 1;
+        teams.Initialize();
+        Assert.Equal(new[] { 4, 1, 1, 0 }, Enumerable.Range(0, 4).Select(teams.GetTeamCount));
+        Assert.True(teams.CanContinue());
+        teams.teamGroups[1].fullCount = 4;
+        teams.Initialize();
 
         Tap(pads[1].DPadLeft);
         Tap(pads[3].DPadLeft);

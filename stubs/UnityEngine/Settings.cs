@@ -23,7 +23,9 @@ namespace UnityEngine
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
-            new Resolution { width = 2560, height = 1440, refreshRate = 60 }
+            new Resolution { width = 1920, height = 1080, refreshRate = 144 },
+            new Resolution { width = 2560, height = 1440, refreshRate = 60 },
+            new Resolution { width = 2560, height = 1440, refreshRate = 144 }
         };
 
         private static bool launched;
