@@ -168,6 +168,7 @@ public class SetupTests
     [Fact]
     public void ACancelledControllersNumberGoesToTheNextPad()
     {
+        // The keyboard's name entry holds the menus, so no pad press below reaches them.
         StartAndPick(1);
         Boot.Press(KeyCode.Return);
         Boot.Press(KeyCode.Return);
