@@ -48,7 +48,7 @@ public class ColosseumBoulderSpawner : MonoBehaviour
         }
 
 
-        GameObject boulder = Instantiate(boulderPrefab, spawn.spwanStart.position, Quaternion.identity) as GameObject;
+        GameObject boulder = Instantiate(boulderPrefab, spawn.spwanStart.position, Quaternion.identity);
         boulder.transform.SetParent(garbageCan);
 
         boulder.GetComponent<Rigidbody>().isKinematic = true;

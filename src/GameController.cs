@@ -828,7 +828,7 @@ public class GameController : Singleton<GameController>
                     else
                     {
                         //For other players on a team, instantiate a copy of the customization group and mark the current setting to be the controller ID for that player
-                        GameObject insta = Instantiate(playerLevels[teamID].customizationGroup.gameObject, playerLevels[teamID].customizationGroupAdditionalPositions[i - 1].position, playerLevels[teamID].customizationGroupAdditionalPositions[i - 1].rotation) as GameObject;
+                        GameObject insta = Instantiate(playerLevels[teamID].customizationGroup.gameObject, playerLevels[teamID].customizationGroupAdditionalPositions[i - 1].position, playerLevels[teamID].customizationGroupAdditionalPositions[i - 1].rotation);
                         cus = insta.GetComponent<LevelCustomizationGroup>();
 
                         cus.currentSetting.teamControllerID = Singleton<MultiplayerController>.instance.registeredPlayers[Singleton<MultiplayerController>.instance.teams[teamID][i]].playerControllerID;

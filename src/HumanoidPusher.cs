@@ -269,7 +269,7 @@ public class HumanoidPusher : Pusher
     {
         var prefabPath = "Humanoids/" + humanoid.ToString() + "Prefab";
         GameObject humanoidPrefab = Resources.Load(prefabPath) as GameObject;
-        GameObject humanoidInstance = Instantiate(humanoidPrefab) as GameObject;
+        GameObject humanoidInstance = Instantiate(humanoidPrefab);
         PusherCharacterAnimationControllerScript humanoidAnim = humanoidInstance.GetComponent<PusherCharacterAnimationControllerScript>();
         humanoidInstance.transform.SetParent(this.animator.gameObject.transform.parent);
         humanoidInstance.transform.localRotation = this.animator.gameObject.transform.localRotation;

@@ -33,11 +33,11 @@ public class LevelDetailMenu : FullScreenMenu
         practiceButton.gameObject.SetActive(practiceOffered);
 
         Navigation nav = startButton.navigation;
-        nav.selectOnDown = practiceOffered ? (Selectable)practiceButton : backButton;
+        nav.selectOnDown = practiceOffered ? practiceButton : backButton;
         startButton.navigation = nav;
 
         nav = backButton.navigation;
-        nav.selectOnUp = practiceOffered ? (Selectable)practiceButton : startButton;
+        nav.selectOnUp = practiceOffered ? practiceButton : startButton;
         backButton.navigation = nav;
     }
 

@@ -503,7 +503,7 @@ public class MenuSystem : Singleton<MenuSystem>
 		GameObject menuToCreate;
 		if(menuToLoad != null)
 		{
-			menuToCreate = Instantiate(menuToLoad) as GameObject;
+			menuToCreate = Instantiate(menuToLoad);
 			menuToCreate.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 			return menuToCreate.GetComponent<FullScreenMenu>();
 		}
@@ -552,14 +552,14 @@ public class MenuSystem : Singleton<MenuSystem>
 				GameObject menuToLoad = Instantiate(Resources.Load("Menus/confirmationPrefab")) as GameObject;
 				potentialMenu = menuToLoad.GetComponent<ConfirmationPopUp>();
 				
-				activePopUps[PopUpMenus.confirmation] = (PopUpMenu)potentialMenu;
+				activePopUps[PopUpMenus.confirmation] = potentialMenu;
 			}
 		}
 		else
 		{
 			GameObject menuToLoad = Instantiate(Resources.Load("Menus/confirmationPrefab")) as GameObject;
 			potentialMenu = menuToLoad.GetComponent<ConfirmationPopUp>();
-			activePopUps[PopUpMenus.confirmation] = (PopUpMenu)potentialMenu;
+			activePopUps[PopUpMenus.confirmation] = potentialMenu;
 		}
 		
 		
@@ -598,7 +598,7 @@ public class MenuSystem : Singleton<MenuSystem>
 				GameObject menuToLoad = Instantiate(Resources.Load("Menus/addPlayerPrefab")) as GameObject;
 				potentialMenu = menuToLoad.GetComponent<AddPlayerPopUp>();
 				
-				activePopUps[PopUpMenus.addPlayer] = (PopUpMenu)potentialMenu;
+				activePopUps[PopUpMenus.addPlayer] = potentialMenu;
 			}
 		}
 		else
@@ -648,14 +648,14 @@ public class MenuSystem : Singleton<MenuSystem>
 				GameObject menuToLoad = Instantiate(Resources.Load("Menus/textEntryPrefab")) as GameObject;
 				potentialMenu = menuToLoad.GetComponent<TextEntryPopUp>();
 				
-				activePopUps[PopUpMenus.textEntry] = (PopUpMenu)potentialMenu;
+				activePopUps[PopUpMenus.textEntry] = potentialMenu;
 			}
 		}
 		else
 		{
 			GameObject menuToLoad = Instantiate(Resources.Load("Menus/textEntryPrefab")) as GameObject;
 			potentialMenu = menuToLoad.GetComponent<TextEntryPopUp>();
-			activePopUps[PopUpMenus.textEntry] = (PopUpMenu)potentialMenu;
+			activePopUps[PopUpMenus.textEntry] = potentialMenu;
 		}
 		
 		
@@ -699,14 +699,14 @@ public class MenuSystem : Singleton<MenuSystem>
 				GameObject menuToLoad = Instantiate(Resources.Load("Menus/genericTextEntryPrefab")) as GameObject;
 				potentialMenu = menuToLoad.GetComponent<GenericTextEntryPopUp>();
 				
-				activePopUps[PopUpMenus.genericTextEntry] = (PopUpMenu)potentialMenu;
+				activePopUps[PopUpMenus.genericTextEntry] = potentialMenu;
 			}
 		}
 		else
 		{
 			GameObject menuToLoad = Instantiate(Resources.Load("Menus/genericTextEntryPrefab")) as GameObject;
 			potentialMenu = menuToLoad.GetComponent<GenericTextEntryPopUp>();
-			activePopUps[PopUpMenus.genericTextEntry] = (PopUpMenu)potentialMenu;
+			activePopUps[PopUpMenus.genericTextEntry] = potentialMenu;
 		}
 		
 		

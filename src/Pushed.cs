@@ -126,7 +126,7 @@ public class Pushed : MonoBehaviour
 				//If the player has already used their input
 				bool lockInput = input.GetType() == typeof(KeyboardDeviceInput)
 							? (input as KeyboardDeviceInput).AButtonPressed
-							: (bool)input.Action1.IsPressed;
+							: input.Action1.IsPressed;
 
 				if(lockInput) {
 					checkForInputToTutorial = false;

@@ -59,7 +59,7 @@ public class ScoreboardMenu : FullScreenMenu
 
 	private void AddRow(int playerID, string playerName)
 	{
-		var row = Instantiate(scoreboardRowPrefab) as GameObject;
+		var row = Instantiate(scoreboardRowPrefab);
 		row.transform.SetParent (transform, false);
 		row.transform.SetSiblingIndex(transform.childCount-2);
 
