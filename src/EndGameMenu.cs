@@ -326,18 +326,18 @@ public class EndGameMenu : FullScreenMenu
 		starFG2.gameObject.SetActive(false);
 		starFG3.gameObject.SetActive(false);
 		
-		if (topscore >= 900)
+		if (topscore >= LevelInfo.THREE_STAR_SCORE)
 		{
 			StartCoroutine(ActivateStar(starFG1, 0.1f, SoundEnum.Star1));
 			StartCoroutine(ActivateStar(starFG2, 0.1f + starInTime, SoundEnum.Star2));
 			StartCoroutine(ActivateStar(starFG3, 0.1f + starInTime + starInTime, SoundEnum.Star3));
 		}
-		else if (topscore >= 700)
+		else if (topscore >= LevelInfo.TWO_STAR_SCORE)
 		{
 			StartCoroutine(ActivateStar(starFG1, 0.1f, SoundEnum.Star1));
 			StartCoroutine(ActivateStar(starFG2, 0.1f + starInTime, SoundEnum.Star2));
 		}
-		else if (topscore >= 500)
+		else if (topscore >= LevelInfo.ONE_STAR_SCORE)
 		{
 			StartCoroutine(ActivateStar(starFG1, 0.1f, SoundEnum.Star1));
 		}

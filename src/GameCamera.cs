@@ -26,7 +26,7 @@ public class GameCamera : MonoBehaviour {
 	private const float NEAR_TARGET_ROT_SPEED_MAX = 25;
 	private const float NEAR_TARGET_ROT_SPEED_MIN = 2.5f;
 	private const float NEAR_TARGET_ROT_SPEED_RAMP = 1f;
-	private float nearTargetRotSpeed = 25;
+	private float nearTargetRotSpeed = NEAR_TARGET_ROT_SPEED_MAX;
 	private float nearTargetRotAngle;
 
 	private Transform trackedPushedObject;

@@ -156,7 +156,7 @@ public class MegaTeamSetupMenu : FullScreenMenu
 
         float x = input.LeftStick.X;
         bool clean = !stickClean.ContainsKey(controllerID) || stickClean[controllerID];
-        if (Mathf.Abs(x) < 0.2f)
+        if (Mathf.Abs(x) < ControllerInputInstance.controllerDeadZone)
         {
             stickClean[controllerID] = true;
             return 0;

@@ -135,11 +135,11 @@ public class SaveModel : Singleton<SaveModel>
 
         foreach (ISavableSystem savable in SavablesSystem())
         {
-            savable.LoadSaveDictSystem(Section(systemDicts, savable.GetType().Name, "system"));
+            savable.LoadSaveDictSystem(Section(systemDicts, savable.GetType().Name, SYSTEM_SECTION));
         }
         foreach (ISavableUser savable in SavablesUser())
         {
-            savable.LoadSaveDictUser(Section(userDicts, savable.GetType().Name, "user"));
+            savable.LoadSaveDictUser(Section(userDicts, savable.GetType().Name, USER_SECTION));
         }
     }
 
