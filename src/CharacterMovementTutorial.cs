@@ -188,29 +188,29 @@ public class CharacterMovementTutorial : MonoBehaviour {
         Destroy(gameObject);
     }
 
-    private IEnumerator FadeImage(Image characterName) {
+    private IEnumerator FadeImage(Image image) {
         float time = 0.75f;
         float timer = time;
-        var textColor = characterName.color;
+        var imageColor = image.color;
+        while (timer > 0) {
+            yield return null;
+            timer -= Time.deltaTime;
+            var percent = timer / time;
+            imageColor.a = percent;
+            image.color = imageColor;
+        }
+    }
+
+    private IEnumerator FadeText(Text text) {
+        var textColor = text.color;
+        float time = 0.75f;
+        float timer = time;
         while (timer > 0) {
             yield return null;
             timer -= Time.deltaTime;
             var percent = timer / time;
             textColor.a = percent;
-            characterName.color = textColor;
-        }
-    }
-
-    private IEnumerator FadeText(Text controlIamge) {
-        var spriteColor = controlIamge.color;
-        float time = 0.75f;
-        float timer = time;
-        while (timer > 0) {
-            yield return null;
-            timer -= Time.deltaTime;
-            var percent = timer / time;
-            spriteColor.a = percent;
-            controlIamge.color = spriteColor;
+            text.color = textColor;
         }
     }
 

@@ -51,8 +51,7 @@ public class HumanoidPusher : Pusher
         // Movement Code
 
         var device = GetInput();
-        var jSI = (!isLeft) ? (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.RightStick.Value : ((device as KeyboardDeviceInput)).rightStick : (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.LeftStick.Value : ((device as KeyboardDeviceInput)).leftStick; 
-        var move = jSI;
+        var move = (!isLeft) ? (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.RightStick.Value : ((device as KeyboardDeviceInput)).rightStick : (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.LeftStick.Value : ((device as KeyboardDeviceInput)).leftStick; 
 
         var camForward = playerCamera.transform.TransformDirection(Vector3.forward);
         camForward.y = 0;
@@ -301,21 +300,20 @@ public class HumanoidPusher : Pusher
         // Transfer custom.
         if (this.animator.GetType() != typeof(PusherCharacterAnimationControllerScript))
         {
-            Component n = humanoidInstance.AddComponent(this.animator.GetType());
+            Component customAnimator = humanoidInstance.AddComponent(this.animator.GetType());
             var fields = this.animator.GetType().GetFields();
             foreach (var field in fields)
             {
-                field.SetValue(n, field.GetValue(this.animator));
+                field.SetValue(customAnimator, field.GetValue(this.animator));
             }
             {
-                var t = humanoidAnim.GetType();
-                var fields2 = t.GetFields();
-                foreach (var field in fields2)
+                var humanoidAnimFields = humanoidAnim.GetType().GetFields();
+                foreach (var field in humanoidAnimFields)
                 {
-                    field.SetValue(n, field.GetValue(humanoidAnim));
+                    field.SetValue(customAnimator, field.GetValue(humanoidAnim));
                 }
                 DestroyImmediate(humanoidAnim);
-                humanoidAnim = n as PusherCharacterAnimationControllerScript;
+                humanoidAnim = customAnimator as PusherCharacterAnimationControllerScript;
             }
 
         }

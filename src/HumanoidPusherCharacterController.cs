@@ -19,8 +19,7 @@ public class HumanoidPusherCharacterController : Pusher
     {
         var device = GetInput();
 
-        var jSI = (!isLeft) ? (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.RightStick.Value : ((device as KeyboardDeviceInput)).rightStick : (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.LeftStick.Value : ((device as KeyboardDeviceInput)).leftStick; 
-        var move = jSI;
+        var move = (!isLeft) ? (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.RightStick.Value : ((device as KeyboardDeviceInput)).rightStick : (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.LeftStick.Value : ((device as KeyboardDeviceInput)).leftStick; 
 
         // Convert movement to be based on camera angle
         var camForward = playerCamera.transform.TransformDirection(Vector3.forward);

@@ -80,8 +80,7 @@ public class HumanoidPusherHoverboard : HumanoidPusher
 
         // Movement Code
         var device = GetInput();
-        var jSI = (!isLeft) ? (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.RightStick.Value : ((device as KeyboardDeviceInput)).rightStick : (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.LeftStick.Value : ((device as KeyboardDeviceInput)).leftStick; 
-        var move = jSI;
+        var move = (!isLeft) ? (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.RightStick.Value : ((device as KeyboardDeviceInput)).rightStick : (GetInput().GetType() != typeof (KeyboardDeviceInput)) ? device.LeftStick.Value : ((device as KeyboardDeviceInput)).leftStick; 
 
         var camForward = playerCamera.transform.TransformDirection(Vector3.forward);
         camForward.y = 0;

@@ -871,9 +871,9 @@ public class MenuSystem : Singleton<MenuSystem>
 	
 	public bool ArePlayersReady()
 	{
-		for(int playerList = 0; playerList < activeInGameUIBase.activeReadyMenus.Keys.Count; playerList++)
+		for(int teamID = 0; teamID < activeInGameUIBase.activeReadyMenus.Keys.Count; teamID++)
 		{
-			foreach(InGameReadyUp readyMenu in  activeInGameUIBase.activeReadyMenus[playerList].Values)
+			foreach(InGameReadyUp readyMenu in  activeInGameUIBase.activeReadyMenus[teamID].Values)
 			{
 				if(readyMenu == null)
 					continue;

@@ -142,10 +142,10 @@ public class Pusher : MonoBehaviour {
 			return;
 		}
 		
-		var player = Instantiate(Resources.Load("Prefab/CharacterTutorialPopUp")) as GameObject;
-		player.transform.SetParent(transform,true);
-		player.transform.localPosition = Vector3.up*2.5f;
-		characterMovementTutorial = player.GetComponent<CharacterMovementTutorial>();
+		var tutorialPopUp = Instantiate(Resources.Load("Prefab/CharacterTutorialPopUp")) as GameObject;
+		tutorialPopUp.transform.SetParent(transform,true);
+		tutorialPopUp.transform.localPosition = Vector3.up*2.5f;
+		characterMovementTutorial = tutorialPopUp.GetComponent<CharacterMovementTutorial>();
 
 		if(characterMovementTutorial != null) {
 			characterMovementTutorial.Initialize(isLeft,playerControls,MultiplayerController.instance.GetPlayerInfoByControllerID(playerControls).playerName,playerCamera.transform);

@@ -134,11 +134,11 @@ public class RoundController : MonoBehaviour
             instatiatedRounds[roundNumber] = currentRound;
 			if (Singleton<MultiplayerController>.instance.isCooperativeMode) {
 				for (int i = 0; i < currentRound.inputComponents.Count; i++) {
-					var randomComponent = currentRound.inputComponents[i];
-					if (randomComponent is Pusher) {
-						var scriptA = (Pusher)randomComponent;
-						var scriptB = prototypeRI.inputComponents[i] as Pusher;
-						scriptA.Initialize(scriptB.playerControls, scriptB.playerCamera, currentRound.targetPosition, currentRound.activePushedObject.transform);
+					var inputComponent = currentRound.inputComponents[i];
+					if (inputComponent is Pusher) {
+						var pusher = (Pusher)inputComponent;
+						var prototypePusher = prototypeRI.inputComponents[i] as Pusher;
+						pusher.Initialize(prototypePusher.playerControls, prototypePusher.playerCamera, currentRound.targetPosition, currentRound.activePushedObject.transform);
 					}
 				}
 			} else {
@@ -194,8 +194,8 @@ public class RoundController : MonoBehaviour
 
 		if (Singleton<MultiplayerController>.instance.isCooperativeMode) {
 			bool lockin = false;
-			float n = Time.deltaTime / Singleton<MultiplayerController>.instance.teams [playerIndex].Count;
-			n *= 1.25f;
+			float lockInStep = Time.deltaTime / Singleton<MultiplayerController>.instance.teams [playerIndex].Count;
+			lockInStep *= 1.25f;
 			for (var i = 0; i < Singleton<MultiplayerController>.instance.teams [playerIndex].Count; i++) {
 				InputDevice playerInput = Singleton<ControllerInputManager>.instance.GetInputInstance (Singleton<MultiplayerController>.instance.registeredPlayers [Singleton<MultiplayerController>.instance.teams [playerIndex] [i]].playerControllerID);
 				if (playerInput != null) {
@@ -213,7 +213,7 @@ public class RoundController : MonoBehaviour
 
 						}
 						if (keyInput.AButtonPressed) {
-							lockInTimer += n;
+							lockInTimer += lockInStep;
 							playerUI.SetCircleProgress (lockInTimer / lockInTime);
 							if (chargeSound != null) {
 								chargeSound.pitch = Mathf.Lerp (freqLow, freqHigh, lockInTimer / lockInTime);
@@ -240,7 +240,7 @@ public class RoundController : MonoBehaviour
 							}
 						}
 						if (playerInput.Action1) {
-							lockInTimer += n;
+							lockInTimer += lockInStep;
 							playerUI.SetCircleProgress (lockInTimer / lockInTime);
 							if (chargeSound != null) {
 								chargeSound.pitch = Mathf.Lerp (freqLow, freqHigh, lockInTimer / lockInTime);

@@ -479,23 +479,23 @@ public class RoundInstance : MonoBehaviour {
 			component.enabled = true;
 		}
 
-		foreach (var pusher in inputComponents) {
-			if (pusher == null) {
+		foreach (var inputComponent in inputComponents) {
+			if (inputComponent == null) {
 				continue;
 			}
 
-			if (pusher is Pusher) {
+			if (inputComponent is Pusher) {
                 if (Singleton<MultiplayerController>.instance.isCooperativeMode) {
-                	Pusher castedPusher = pusher as Pusher;
-                	castedPusher.CreateTutorial();
+                	Pusher pusher = inputComponent as Pusher;
+                	pusher.CreateTutorial();
                 }
                 else if (roundNumber <= 1 || definitelyShowCharacterTutorials) {
-                    Pusher castedPusher = pusher as Pusher;
-                    castedPusher.CreateTutorial();
+                    Pusher pusher = inputComponent as Pusher;
+                    pusher.CreateTutorial();
                 }
                 else {
-                    Pusher castedPusher = pusher as Pusher;
-                    castedPusher.checkForInputToTutorial = true;
+                    Pusher pusher = inputComponent as Pusher;
+                    pusher.checkForInputToTutorial = true;
                 }
 			}
 		}

@@ -81,8 +81,8 @@ public class SteamModel : Singleton<SteamModel> {
 
 		string leaderboardName = whichLevel.ToString() + (cooperative ? "Cooperative" : "SinglePlayer");
 
-		var t = SteamUserStats.FindOrCreateLeaderboard(leaderboardName, ELeaderboardSortMethod.k_ELeaderboardSortMethodDescending, ELeaderboardDisplayType.k_ELeaderboardDisplayTypeNumeric);
-		LeaderboardFindResult.Set(t);
+		var handle = SteamUserStats.FindOrCreateLeaderboard(leaderboardName, ELeaderboardSortMethod.k_ELeaderboardSortMethodDescending, ELeaderboardDisplayType.k_ELeaderboardDisplayTypeNumeric);
+		LeaderboardFindResult.Set(handle);
 
 		Debug.Log("Started fetch for leaderboard: "+leaderboardName);
 	}
@@ -97,9 +97,9 @@ public class SteamModel : Singleton<SteamModel> {
 				LeaderboardScoreUploaded.Set(SteamUserStats.UploadLeaderboardScore(pCallback.m_hSteamLeaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, pendingScores[raw_name], null, 0));
 				pendingScores.Remove(raw_name);
 			}
-			var t = SteamUserStats.DownloadLeaderboardEntries(leaderboards[raw_name], ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends, 1, 5);
-			LeaderboardScoresDownloaded.Set(t);
-			Debug.Log("DownloadLeaderboardEntries(" + leaderboards[raw_name] + ", ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 5) - " + t);
+			var handle = SteamUserStats.DownloadLeaderboardEntries(leaderboards[raw_name], ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends, 1, 5);
+			LeaderboardScoresDownloaded.Set(handle);
+			Debug.Log("DownloadLeaderboardEntries(" + leaderboards[raw_name] + ", ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 5) - " + handle);
 		}
 	}
 
@@ -122,9 +122,9 @@ public class SteamModel : Singleton<SteamModel> {
     	int sentScore = score;
 
         if(leaderboards.ContainsKey(leaderboardName)) {
-            var t = SteamUserStats.UploadLeaderboardScore(leaderboards[leaderboardName], ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, sentScore, null, 0);
-            LeaderboardScoreUploaded.Set(t);
-            print("UploadLeaderboardScore(" + leaderboards[leaderboardName] + ", ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate, " + sentScore + ", null, 0) - " + t);
+            var handle = SteamUserStats.UploadLeaderboardScore(leaderboards[leaderboardName], ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, sentScore, null, 0);
+            LeaderboardScoreUploaded.Set(handle);
+            print("UploadLeaderboardScore(" + leaderboards[leaderboardName] + ", ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate, " + sentScore + ", null, 0) - " + handle);
         } else {
             pendingScores[leaderboardName] = sentScore;
             FetchLeaderboard(whichLevel, cooperative);
@@ -178,18 +178,18 @@ public class SteamModel : Singleton<SteamModel> {
         List<LevelHighScore> levelHighScores = new List<LevelHighScore>();
 
         for(int index = 0; index < 5; index++) {
-            LeaderboardEntry_t scores;
-            bool success = SteamUserStats.GetDownloadedLeaderboardEntry(leaderboardEntries, index, out scores, null, 0);
+            LeaderboardEntry_t entry;
+            bool success = SteamUserStats.GetDownloadedLeaderboardEntry(leaderboardEntries, index, out entry, null, 0);
             if (success) {
-                string name = SteamFriends.GetFriendPersonaName(scores.m_steamIDUser);
+                string name = SteamFriends.GetFriendPersonaName(entry.m_steamIDUser);
                 name = name.Replace(" ", string.Empty);
                 name = name.ToUpper();
                 if (cooperative) {
                 	name += "'S TEAM";
                 }
-                int score = scores.m_nScore;
+                int score = entry.m_nScore;
 
-                levelHighScores.Add(new LevelHighScore(name, score, scores.m_steamIDUser == SteamUser.GetSteamID()));
+                levelHighScores.Add(new LevelHighScore(name, score, entry.m_steamIDUser == SteamUser.GetSteamID()));
             }
         }
 
