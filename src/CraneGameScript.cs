@@ -19,7 +19,7 @@ public class CraneGameScript : MonoBehaviour {
 	private bool doingCraneDip;
 	
 	private AudioSource servoSound; 
-	private AudioSource servoSound2;
+	private AudioSource dipServoSound;
 
 	public float craneBounds = 64.0f;
 
@@ -33,10 +33,10 @@ public class CraneGameScript : MonoBehaviour {
 		servoSound.volume = 0.0f;
 		servoSound.pitch = 0.25f;
 				
-		servoSound2 = AudioController.instance.PlayMovingPositioned(SoundEnum.ServoLoop,transform,null,1.0f);
-		servoSound2.loop = true;
-		servoSound2.volume = 0.0f;
-		servoSound2.pitch = 0.5f;
+		dipServoSound = AudioController.instance.PlayMovingPositioned(SoundEnum.ServoLoop,transform,null,1.0f);
+		dipServoSound.loop = true;
+		dipServoSound.volume = 0.0f;
+		dipServoSound.pitch = 0.5f;
 	}
 
 	void OnDisable() {
@@ -45,8 +45,8 @@ public class CraneGameScript : MonoBehaviour {
 		if(servoSound != null) {
 			Destroy(servoSound.gameObject);
 		}
-		if(servoSound2 != null) {
-			Destroy(servoSound2.gameObject);
+		if(dipServoSound != null) {
+			Destroy(dipServoSound.gameObject);
 		}
 	}
 
@@ -107,7 +107,7 @@ public class CraneGameScript : MonoBehaviour {
 		var endDist = 7.5f;
 		var dipTime = 3.0f;
 
-		servoSound2.volume = 0.5f; 
+		dipServoSound.volume = 0.5f; 
 
 		var timer = 0.0f;
 		while(timer < dipTime) {
@@ -129,6 +129,6 @@ public class CraneGameScript : MonoBehaviour {
 		yield return new WaitForFixedUpdate();
 
 		doingCraneDip = false;
-		servoSound2.volume=0.0f;
+		dipServoSound.volume=0.0f;
 	}
 }

@@ -68,7 +68,6 @@ public class Glider : MonoBehaviour {
 		windSoundOriginalPos = windSound.gameObject.transform.localPosition;
 		
 		doTips = true;
-		var startRot = tipObject.transform.rotation;
 		
 		startPos = tipObject.transform.position;
 

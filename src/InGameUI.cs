@@ -157,7 +157,7 @@ public class InGameUI : MonoBehaviour {
             yield return null;
         }
 
-        float tateInTime = 0.5f;
+        float reactionTime = 0.5f;
         timer = 0;
 
         if (score <= badReactionThreshold)
@@ -173,7 +173,7 @@ public class InGameUI : MonoBehaviour {
             AudioController.instance.PlaySound(goodReactions, Vector3.zero, AudioGroupEnum.UI);
         }
 
-        while (timer <= tateInTime)
+        while (timer <= reactionTime)
         {
             timer += Singleton<MenuSystem>.instance.uiDeltaTime;
             yield return null;

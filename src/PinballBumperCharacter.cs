@@ -27,14 +27,14 @@ public class PinballBumperCharacter : HumanoidPusher
 
         Vector2 inputVector = (!isLeft) ? ((GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value) : ((GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value);
 
-        Vector3 pCP = playerCamera.transform.TransformDirection(Vector3.forward);
-        pCP.y = 0f;
-        pCP = pCP.normalized;
-        Vector3 cR = new Vector3(pCP.z, 0, -pCP.x);
+        Vector3 camForward = playerCamera.transform.TransformDirection(Vector3.forward);
+        camForward.y = 0f;
+        camForward = camForward.normalized;
+        Vector3 camRight = new Vector3(camForward.z, 0, -camForward.x);
 
         float scaledMoveSpeed = movementSpeed * Time.fixedDeltaTime;
 
-        Vector3 finalDesiredMovement = scaledMoveSpeed * (inputVector.x * cR).normalized;
+        Vector3 finalDesiredMovement = scaledMoveSpeed * (inputVector.x * camRight).normalized;
         Vector3 finalMovement = myRigidBody.velocity;
         finalMovement.x = finalDesiredMovement.x;
         finalMovement.z = finalDesiredMovement.z;
@@ -42,9 +42,9 @@ public class PinballBumperCharacter : HumanoidPusher
 
         finalMovement.y = 0f;
 
-        float magX = finalMovement.magnitude;
+        float horizontalSpeed = finalMovement.magnitude;
 
-        animator.SetSpeed(magX);
+        animator.SetSpeed(horizontalSpeed);
 
         foreach (int id in bounceThese.Keys)
         {

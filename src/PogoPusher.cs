@@ -60,16 +60,16 @@ public class PogoPusher : HumanoidPusher {
 
         Vector2 inputVector = (!isLeft) ? ((GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).rightStick : inputDevice.RightStick.Value) : ((GetInput().GetType() == typeof(KeyboardDeviceInput)) ? (inputDevice as KeyboardDeviceInput).leftStick : inputDevice.LeftStick.Value);
 
-        Vector3 pCP = playerCamera.transform.TransformDirection(Vector3.forward);
-        pCP.y = 0f;
-        pCP = pCP.normalized;
-        Vector3 cR = new Vector3(pCP.z, 0, -pCP.x);
+        Vector3 camForward = playerCamera.transform.TransformDirection(Vector3.forward);
+        camForward.y = 0f;
+        camForward = camForward.normalized;
+        Vector3 camRight = new Vector3(camForward.z, 0, -camForward.x);
 
 
         if (setVelocity)
         {
             float scaledMoveSpeed = movementSpeed * Time.fixedDeltaTime;
-            Vector3 finalDesiredMovement = scaledMoveSpeed * (inputVector.x * cR + inputVector.y * pCP).normalized;
+            Vector3 finalDesiredMovement = scaledMoveSpeed * (inputVector.x * camRight + inputVector.y * camForward).normalized;
             Vector3 finalMovement = myRigidBody.velocity;
             finalMovement.x = finalDesiredMovement.x;
             finalMovement.z = finalDesiredMovement.z;
@@ -77,9 +77,9 @@ public class PogoPusher : HumanoidPusher {
 
             finalMovement.y = 0f;
 
-            float magX = finalMovement.magnitude;
+            float horizontalSpeed = finalMovement.magnitude;
 
-            if (magX > 0)
+            if (horizontalSpeed > 0)
             {
                 transform.rotation = Quaternion.LookRotation(finalDesiredMovement, Vector3.up);
             }
@@ -88,7 +88,7 @@ public class PogoPusher : HumanoidPusher {
         }
         else
         {
-            Vector3 finalDesiredMovement = movementSpeed * Time.fixedDeltaTime * (inputVector.x * cR + inputVector.y * pCP).normalized;
+            Vector3 finalDesiredMovement = movementSpeed * Time.fixedDeltaTime * (inputVector.x * camRight + inputVector.y * camForward).normalized;
 
             //We wanna add more force as a player gets faster on an incline to make the player more controllable
             if (slopeHelper && finalDesiredMovement.sqrMagnitude > 0.0f)

@@ -20,13 +20,13 @@ public class RigidBodySpeedLimit : MonoBehaviour
 			}
 		} else {
 			Vector3 v = myRigidBody.velocity;
-			Vector3 v2 = v;
-			v2.y = 0;
-			if (v2.sqrMagnitude > (speedLimit * speedLimit))
+			Vector3 horizontalVelocity = v;
+			horizontalVelocity.y = 0;
+			if (horizontalVelocity.sqrMagnitude > (speedLimit * speedLimit))
 			{
-				v2 = speedLimit * (v2.normalized);
-				v2.y = v.y;
-				myRigidBody.velocity = v2;
+				horizontalVelocity = speedLimit * (horizontalVelocity.normalized);
+				horizontalVelocity.y = v.y;
+				myRigidBody.velocity = horizontalVelocity;
 			}
 		}
 	}

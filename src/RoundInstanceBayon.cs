@@ -17,26 +17,26 @@ public class RoundInstanceBayon : RoundInstance {
         var distanceMagnitude = distance.magnitude;
 
         distanceMagnitude = Mathf.Max(0, -graceDistance + distanceMagnitude);
-        float xRotDifference = rotationDifferenceEu.y;
-        while (xRotDifference < 0) {
-            xRotDifference += 360;
+        float spinDifference = rotationDifferenceEu.y;
+        while (spinDifference < 0) {
+            spinDifference += 360;
         }
-        float xLeftoverRot = Mathf.Abs(xRotDifference % rotationMaxAmount);
-        if (xLeftoverRot > rotationMaxAmount / 2) {
-            xLeftoverRot = rotationMaxAmount - xLeftoverRot;
+        float spinLeftoverRot = Mathf.Abs(spinDifference % rotationMaxAmount);
+        if (spinLeftoverRot > rotationMaxAmount / 2) {
+            spinLeftoverRot = rotationMaxAmount - spinLeftoverRot;
         }
-        xLeftoverRot = Mathf.Max(xLeftoverRot - graceRotation, 0);
+        spinLeftoverRot = Mathf.Max(spinLeftoverRot - graceRotation, 0);
         float tLeftoverRot = Mathf.Abs(rotationDifferenceEu.x % spinMaxAmount);
         if (tLeftoverRot > spinMaxAmount / 2) {
             tLeftoverRot = spinMaxAmount - tLeftoverRot;
         }
-        float temprot = tLeftoverRot;
+        float tiltSum = tLeftoverRot;
         tLeftoverRot = Mathf.Abs(rotationDifferenceEu.z % spinMaxAmount);
         if (tLeftoverRot > spinMaxAmount / 2) {
             tLeftoverRot = spinMaxAmount - tLeftoverRot;
         }
-        temprot += tLeftoverRot;
-        tLeftoverRot = Mathf.Max(temprot - graceRotation, 0);
+        tiltSum += tLeftoverRot;
+        tLeftoverRot = Mathf.Max(tiltSum - graceRotation, 0);
 
         float distanceScore = 0;
         if (distanceMagnitude < nearDistance) {
@@ -45,7 +45,7 @@ public class RoundInstanceBayon : RoundInstance {
             distanceScore = Easing.Quadratic.Out(1 - ((distanceMagnitude - nearDistance) / (farDistance - nearDistance))) * nearDistanceScoreThreshold;
         }
 
-        float rotationFrontValue = 1 - (Mathf.Min(rotationMaxAmount / 2, xLeftoverRot) / (rotationMaxAmount / 2));
+        float rotationFrontValue = 1 - (Mathf.Min(rotationMaxAmount / 2, spinLeftoverRot) / (rotationMaxAmount / 2));
         float rotationSideValue = 1 - (Mathf.Min(spinMaxAmount / 2, tLeftoverRot) / (spinMaxAmount / 2));
         float combinedRotationalValue = (verticalHorizontalRotationSplit * rotationSideValue) + ((1 - verticalHorizontalRotationSplit) * rotationFrontValue);
 

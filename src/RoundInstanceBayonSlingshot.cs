@@ -42,8 +42,7 @@ public class RoundInstanceBayonSlingshot : RoundInstanceBayon {
     public override void InitializeCooperative(GameCamera playerCamera, RoundController ownerRoundController, int teamIndex) {
         initialized = false;
         base.InitializeCooperative(playerCamera, ownerRoundController, teamIndex);
-        var component = helicopterInputScripts[0];
-        DoCoopRulesCheck(component, playerCamera, teamIndex);
+        DoCoopRulesCheck(helicopterInputScripts[0], playerCamera, teamIndex);
 
         activePushedObject.GetComponent<Rigidbody>().isKinematic = true;
         foreach (var inputComponent in helicopterInputScripts) {

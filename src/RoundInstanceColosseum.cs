@@ -9,16 +9,16 @@ public class RoundInstanceColosseum : RoundInstance {
         float maxForTheRotAngle = 360f;
         float maxForMyRotAngle = 360f;
 
-        ColosseumPushed cP = (activePushedObject as ColosseumPushed);
+        ColosseumPushed pushed = (activePushedObject as ColosseumPushed);
 
-        Vector3 pos1 = cP.pushedTargetComparer.position;
-        Vector3 rot1 = cP.pushedTargetComparer.rotation.eulerAngles;
+        Vector3 pushedPos = pushed.pushedTargetComparer.position;
+        Vector3 pushedRot = pushed.pushedTargetComparer.rotation.eulerAngles;
 
-        Vector3 pos2 = targetPushedComparer.position;
-        Vector3 rot2 = targetPushedComparer.rotation.eulerAngles;
+        Vector3 targetPos = targetPushedComparer.position;
+        Vector3 targetRot = targetPushedComparer.rotation.eulerAngles;
 
-        Vector3 posDif = (pos1 - pos2);
-        Vector3 rotDif = (rot1 - rot2);
+        Vector3 posDif = (pushedPos - targetPos);
+        Vector3 rotDif = (pushedRot - targetRot);
 
         float distanceMagnitude = posDif.magnitude;
         distanceMagnitude = Mathf.Max(0f, -graceDistance + distanceMagnitude);

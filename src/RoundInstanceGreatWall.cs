@@ -21,21 +21,21 @@ public class RoundInstanceGreatWall : RoundInstance {
         distanceMagnitude = Mathf.Max(0.0f, -graceDistance + distanceMagnitude);
         
         // negative correction
-        var eulerScale = rotationVector.y;
-        while (eulerScale < 0)
-            eulerScale += 360;
+        var spinDifference = rotationVector.y;
+        while (spinDifference < 0)
+            spinDifference += 360;
         
-        var verticalRotationY = Mathf.Abs(eulerScale % eulerScaler);
+        var verticalRotationY = Mathf.Abs(spinDifference % eulerScaler);
         if (verticalRotationY > eulerScaler/2.0f) verticalRotationY = eulerScaler-verticalRotationY;
         verticalRotationY = Mathf.Max(verticalRotationY-graceRotation, 0.0f);
 
-        var horizontalRotationRum = Mathf.Abs(rotationVector.x % rotationScaler);
-        if (horizontalRotationRum > rotationScaler/2.0f) horizontalRotationRum = rotationScaler-horizontalRotationRum;
-        var horizontalRotation = horizontalRotationRum;
+        var horizontalRotationPart = Mathf.Abs(rotationVector.x % rotationScaler);
+        if (horizontalRotationPart > rotationScaler/2.0f) horizontalRotationPart = rotationScaler-horizontalRotationPart;
+        var horizontalRotation = horizontalRotationPart;
 
-        horizontalRotationRum = Mathf.Abs(rotationVector.z % rotationScaler);
-        if (horizontalRotationRum > rotationScaler/2.0f) horizontalRotationRum = rotationScaler-horizontalRotationRum;
-        horizontalRotation += horizontalRotationRum;
+        horizontalRotationPart = Mathf.Abs(rotationVector.z % rotationScaler);
+        if (horizontalRotationPart > rotationScaler/2.0f) horizontalRotationPart = rotationScaler-horizontalRotationPart;
+        horizontalRotation += horizontalRotationPart;
 
         horizontalRotation = Mathf.Max(horizontalRotation-graceRotation, 0.0f);
 

@@ -71,16 +71,16 @@ public class RoundInstanceStonehenge : RoundInstance {
             xValue = midDegreesVertical - xValue;
         }
 
-        float leftDelta = xValue;
+        float tiltDelta = xValue;
 
         float zValue = Mathf.Abs(deltaRotation.z % midDegreesVertical);
         if (zValue > midDegreesVertical / 2.0f) {
             zValue = midDegreesVertical - zValue;
         }
 
-        leftDelta += zValue;
+        tiltDelta += zValue;
 
-        leftDelta = Mathf.Max(leftDelta - graceRotation, 0);
+        tiltDelta = Mathf.Max(tiltDelta - graceRotation, 0);
 
         float finalScore = 0;
 
@@ -93,7 +93,7 @@ public class RoundInstanceStonehenge : RoundInstance {
         }
 
         float horizontalRotationScore = 1 - Mathf.Min(circleDegrees / 2.0f, hor) / (circleDegrees / 2.0f);
-        float verticalRotationScore = 1 - Mathf.Min(midDegreesVertical / 2.0f, leftDelta) / (midDegreesVertical / 2.0f);
+        float verticalRotationScore = 1 - Mathf.Min(midDegreesVertical / 2.0f, tiltDelta) / (midDegreesVertical / 2.0f);
 
         float combinedRotationalValue = verticalHorizontalRotationSplit * verticalRotationScore + (1 - verticalHorizontalRotationSplit) * horizontalRotationScore;
 
